@@ -1,0 +1,10 @@
+namespace Dashboard.Backend.BLL.DTO.Request.Publish
+{
+    /// <summary>
+    /// Identifies the package to sync.
+    /// </summary>
+    public class SyncRequest
+    {
+        public int packID { get; set; }
+    }
+}

@@ -1,0 +1,13 @@
+using Dashboard.Backend.BLL.Interfaces.Repositories;
+using Dashboard.Backend.DAL.Data.Services;
+using Dashboard.Backend.DAL.Entity;
+
+namespace Dashboard.Backend.BLL.Repositories
+{
+    /// <summary>
+    /// Adds nothing to the generic repository for FormData.
+    /// </summary>
+    public class FormDataRepository : GenericRepository<FormData, DashboardContext>, IFormDataRepository
+    {
+    }
+}

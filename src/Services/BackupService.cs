@@ -1,0 +1,289 @@
+/*
+ * Writes a SQL script of INSERT statements for the data in the dbo base tables of the configured
+ * database into a Backups folder beside the application. CreateBackupAsync first lists table
+ * names, skipping those that match log or package patterns. GenerateBackupScript then opens one
+ * connection and asks GetTableDataScript for each table's rows in turn. Errors are caught at every
+ * level: a failed listing yields no tables and a failed result, while a failed table only logs a
+ * warning and leaves that section short or empty. The script carries data only, no schema.
+ */
+using System.Data;
+using System.Text;
+using System.Text.RegularExpressions;
+using Microsoft.Data.SqlClient;
+using Microsoft.Extensions.Configuration;
+using Microsoft.Extensions.Logging;
+
+namespace Dashboard.Backend.BLL.Services;
+
+/// <summary>
+/// Outcome of one backup run; FilePath, FileSizeBytes and CreatedAt are set only on success.
+/// </summary>
+public class BackupResult
+{
+    public bool Success { get; set; }
+    public string? Message { get; set; }
+    public string? FilePath { get; set; }
+    public long FileSizeBytes { get; set; }
+    public DateTime CreatedAt { get; set; }
+}
+
+public class BackupService : IBackupService
+{
+    private readonly IConfiguration _configuration;
+    private readonly ILogger<BackupService> _logger;
+    private readonly string _backupPath;
+    private readonly string _connectionString;
+
+    public BackupService(IConfiguration configuration, ILogger<BackupService> logger)
+    {
+        _configuration = configuration;
+        _logger = logger;
+        // A missing liveDb connection string becomes an empty string, so the failure surfaces when
+        // a connection is opened, not at construction.
+        _connectionString = _configuration.GetConnectionString("liveDb") ?? string.Empty;
+        // The folder is created once here, so CreateBackupAsync can write without checking for it.
+        _backupPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Backups");
+
+        if (!Directory.Exists(_backupPath))
+        {
+            Directory.CreateDirectory(_backupPath);
+        }
+    }
+    public async Task<BackupResult> CreateBackupAsync()
+    {
+        try
+        {
+            // Local time to the second, so two backups started in the same second share a file
+            // name and the later write replaces the earlier file.
+            string timestamp = DateTime.Now.ToString("yyyy-MM-dd_HH-mm-ss");
+            string backupFileName = $"velnovel_dash_backup_{timestamp}.sql";
+            string backupFilePath = Path.Combine(_backupPath, backupFileName);
+
+            _logger.LogInformation("Backup başlatılıyor: {BackupFileName}", backupFileName);
+
+            List<string> tables = await GetTablesExcludingLogsAsync();
+            // An empty list also covers a failed table query, because GetTablesExcludingLogsAsync
+            // logs and swallows its own errors.
+            if (tables == null || tables.Count == 0)
+            {
+                return new BackupResult
+                {
+                    Success = false,
+                    Message = "Yedeklenecek tablo bulunamadı"
+                };
+            }
+
+            // The whole script is built in memory before writing, and the size is then read back
+            // from the file on disk.
+            string backupScript = GenerateBackupScript(tables);
+            await File.WriteAllTextAsync(backupFilePath, backupScript);
+
+            var fileInfo = new FileInfo(backupFilePath);
+
+            var result = new BackupResult
+            {
+                Success = true,
+                Message = $"Backup başarıyla oluşturuldu. {tables.Count} tablo yedeklendi.",
+                FilePath = backupFilePath,
+                FileSizeBytes = fileInfo.Length,
+                CreatedAt = DateTime.Now
+            };
+
+            _logger.LogInformation(
+                "Backup tamamlandı: {BackupFileName} ({FileSize} bytes)",
+                backupFileName,
+                fileInfo.Length);
+
+            return result;
+        }
+        catch (Exception ex)
+        {
+            _logger.LogError(ex, "Backup oluşturulurken hata oluştu");
+            return new BackupResult
+            {
+                Success = false,
+                Message = "Backup oluşturulurken hata oluştu: " + ex.Message
+            };
+        }
+    }
+
+    /// <summary>
+    /// Backup'tan hariç tutulacak tabloları çıkaran (Log, Logs içeren tablolar)
+    /// </summary>
+    private async Task<List<string>> GetTablesExcludingLogsAsync()
+    {
+        List<string> tables = new();
+
+        try
+        {
+            using (SqlConnection connection = new SqlConnection(_connectionString))
+            {
+                await connection.OpenAsync();
+
+                // Only base tables in the dbo schema, sorted by name; views are excluded, as are
+                // names containing Log, log or package, e.g. AuditLog.
+                string query = @"
+                        SELECT TABLE_NAME
+                        FROM INFORMATION_SCHEMA.TABLES
+                        WHERE TABLE_TYPE = 'BASE TABLE'
+                        AND TABLE_SCHEMA = 'dbo'
+                        AND TABLE_NAME NOT LIKE '%Log%'
+                        AND TABLE_NAME NOT LIKE '%log%'
+                        AND TABLE_NAME NOT LIKE '%package%'
+                        ORDER BY TABLE_NAME";
+
+                using (SqlCommand command = new SqlCommand(query, connection))
+                {
+                    using (SqlDataReader reader = await command.ExecuteReaderAsync())
+                    {
+                        while (await reader.ReadAsync())
+                        {
+                            tables.Add(reader.GetString(0));
+                        }
+                    }
+                }
+            }
+        }
+        catch (Exception ex)
+        {
+            // The error is logged and the names read so far are returned, possibly none.
+            _logger.LogError(ex, "Tabloları alırken hata oluştu");
+        }
+
+        return tables;
+    }
+
+    /// <summary>
+    /// Tabloları INSERT INTO script'leri oluşturulur (özel karakterler escape edilir)
+    /// </summary>
+    private string GenerateBackupScript(List<string> tables)
+    {
+        StringBuilder script = new StringBuilder();
+
+        script.AppendLine("-- VALNERIA Digital Backup Script");
+        script.AppendLine($"-- Generated: {DateTime.Now:yyyy-MM-dd HH:mm:ss}");
+        script.AppendLine($"-- Tables backed up: {tables.Count}");
+        script.AppendLine();
+
+        using (SqlConnection connection = new SqlConnection(_connectionString))
+        {
+            // One connection serves every table; each table's reader is disposed before the next
+            // query runs on the same connection.
+            connection.Open();
+
+            foreach (string tableName in tables)
+            {
+                // A failure on one table is logged as a warning and the loop moves on to the next.
+                try
+                {
+                    script.AppendLine($"-- Table: {tableName}");
+
+                    string tableData = GetTableDataScript(connection, tableName);
+                    if (!string.IsNullOrEmpty(tableData))
+                    {
+                        script.AppendLine(tableData);
+                    }
+
+                    script.AppendLine();
+                }
+                catch (Exception ex)
+                {
+                    _logger.LogWarning("Tablo " + tableName + " işlenirken hata: " + ex.Message);
+                }
+            }
+        }
+
+        return script.ToString();
+    }
+
+    /// <summary>
+    /// Belirli bir tablo için INSERT script'ini alır
+    /// </summary>
+    private string GetTableDataScript(SqlConnection connection, string tableName)
+    {
+        StringBuilder tableScript = new StringBuilder();
+
+        // The name is concatenated into the query below, so only 1 to 128 letters, digits and
+        // underscores pass; anything else is skipped with a warning and adds no rows.
+        if (tableName == null || !SafeTableName.IsMatch(tableName))
+        {
+            _logger.LogWarning("Yedekte atlanan tablo: adı beklenen biçimde değil.");
+            return string.Empty;
+        }
+
+        try
+        {
+            string query = "SELECT * FROM [" + tableName + "]";
+
+            using (SqlCommand command = new SqlCommand(query, connection))
+            {
+                using (SqlDataReader reader = command.ExecuteReader())
+                {
+                    List<string> columns = new List<string>();
+                    for (int i = 0; i < reader.FieldCount; i++)
+                    {
+                        columns.Add("[" + reader.GetName(i) + "]");
+                    }
+                    string columnList = string.Join(", ", columns);
+
+                    // Each row becomes one INSERT line repeating the full column list, so an empty
+                    // table contributes only its header comment.
+                    while (reader.Read())
+                    {
+                        tableScript.Append($"INSERT INTO [{tableName}] ({columnList}) VALUES (");
+
+                        List<string> values = new List<string>();
+                        for (int i = 0; i < reader.FieldCount; i++)
+                        {
+                            object value = reader.GetValue(i);
+                            if (value == null || value == DBNull.Value)
+                            {
+                                values.Add("NULL");
+                            }
+                            else if (value is string)
+                            {
+                                // Strings become Unicode literals with single quotes doubled, e.g.
+                                // O'Brien becomes N'O''Brien'.
+                                values.Add("N'" + value.ToString()!.Replace("'", "''") + "'");
+                            }
+                            else if (value is DateTime)
+                            {
+                                // Dates keep millisecond precision; ticks below a millisecond are
+                                // dropped.
+                                values.Add($"'{(DateTime)value:yyyy-MM-dd HH:mm:ss.fff}'");
+                            }
+                            else if (value is bool)
+                            {
+                                // Booleans are written as 1 or 0 for bit columns.
+                                values.Add((bool)value ? "1" : "0");
+                            }
+                            else
+                            {
+                                // Every other type, such as numbers, is written as its ToString
+                                // text without quotes.
+                                values.Add(value.ToString()!);
+                            }
+                        }
+
+                        tableScript.AppendLine($"{string.Join(", ", values)});");
+                    }
+                }
+            }
+        }
+        catch (Exception ex)
+        {
+            // Rows appended before the error stay in the returned text, so a table can be cut
+            // short rather than left out.
+            _logger.LogWarning("Tablo verisi alırken hata (" + tableName + "): " + ex.Message);
+        }
+
+        return tableScript.ToString();
+    }
+
+    /// <summary>
+    /// \z anchors at the true end, so a trailing newline fails the match where $ would let it
+    /// through.
+    /// </summary>
+    private static readonly Regex SafeTableName =
+        new Regex(@"^[A-Za-z0-9_]{1,128}\z", RegexOptions.CultureInvariant);
+}
