@@ -1,4 +1,6 @@
 using Dashboard.Backend.BLL.Builders;
+using Dashboard.Backend.BLL.Caching;
+using Dashboard.Backend.BLL.Caching.Interface;
 using Dashboard.Backend.BLL.Handler;
 using Dashboard.Backend.BLL.Interfaces.Builders;
 using Dashboard.Backend.BLL.Interfaces.Factory;
@@ -31,6 +33,9 @@ namespace Dashboard.Backend.BLL
         {
             // ================= Infrastructure =================
             services.AddSingleton<IHttpContextAccessor, HttpContextAccessor>();
+            // One instance keeps one key set for the whole app.
+            services.AddSingleton<IMyMemoryCache, MyMemoryCache>();
+            services.AddScoped<IUserFromJwtTokenService, UserFromJwtTokenService>();
 
             // ================= Page =================
             services.AddScoped<IPageService, PageService>();

@@ -4,8 +4,8 @@ using Dashboard.Backend.BLL.Interfaces.Repositories;
 using Dashboard.Backend.DAL.Data.Services;
 using Dashboard.Backend.DAL.DTO.Container;
 using Dashboard.Backend.DAL.Entity;
-using Entities.Dtos.PPage;
-using Entities.Dtos.PPcom;
+using static Entities.Dtos.PPage;
+using static Entities.Dtos.PPcom;
 
 namespace Dashboard.Backend.BLL.Builders;
 
@@ -51,7 +51,7 @@ public class PageSnapshotBuilder : IPageSnapshotBuilder
             Page = new PageModel(page, pageType)
         };
 
-        var containers = _publishRepository.GetRecursiveContainersAndComponents(pageId);
+        var containers = _publishRepository.GetRecursiveContainersAndComponents(pageId, null);
         // A single context is shared by the whole recursive mapping and disposed once BuildAsync
         // returns.
         using var context = new DashboardContext();

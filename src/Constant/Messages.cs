@@ -28,6 +28,7 @@ public static class Messages
     /// The $ prefix has nothing to interpolate here.
     /// </summary>
     public static string ParentPageNotFound = $"Parent Sayfası Bulunamadı!";
+    public static string PublishPageNotPackaged = "Sayfa onayda olmayan bir bileşen paketlenemez.";
     public static string PublishNotConfirmedParent = "Onaysız üst eleman tespit edildi. Başarılı işlem için önce üst elemanı onaya gönderin!";
     public static string PublishNotConfirmedPage = "Onaysız sayfa tespit edildi. İçerik onayı için önce sayfa onaylanmalıdır!";
 }

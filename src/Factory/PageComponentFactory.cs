@@ -3,6 +3,7 @@ using Dashboard.Backend.BLL.Interfaces.Factory;
 using Dashboard.Backend.BLL.Interfaces.Services;
 using Dashboard.Backend.DAL.DTO;
 using Dashboard.Backend.DAL.Entity;
+using PropertyModel = Dashboard.Backend.BLL.DTO.Dashboard.ViewModel.PropertyModel;
 using static Dashboard.Backend.DAL.Enums.Enums;
 using Microsoft.Extensions.Logging;
 

@@ -144,7 +144,7 @@ public class ApiKeyManager : IApiKeyManager
                 true,
                 Dashboard.Backend.DAL.Enums.Enums.LogType.ApiKey,
                 BLL.Helpers.GenericHelper.GetIPAddress(httpRequest),
-                newValue: addResponse.Data
+                newvalue: addResponse.Data
             );
         }
         catch { /* IP/log hatası API key oluşturmayı engellemez */ }
@@ -201,7 +201,7 @@ public class ApiKeyManager : IApiKeyManager
                 true,
                 Dashboard.Backend.DAL.Enums.Enums.LogType.ApiKey,
                 BLL.Helpers.GenericHelper.GetIPAddress(httpRequest),
-                newValue: updateResponse.Data
+                newvalue: updateResponse.Data
             );
         }
         catch { /* IP/log hatası update'i engellemez */ }
@@ -243,7 +243,7 @@ public class ApiKeyManager : IApiKeyManager
                 true,
                 Dashboard.Backend.DAL.Enums.Enums.LogType.ApiKey,
                 BLL.Helpers.GenericHelper.GetIPAddress(httpRequest),
-                newValue: getResult.Data
+                newvalue: getResult.Data
             );
         }
         catch { /* IP/log hatası silmeyi engellemez */ }
@@ -347,7 +347,7 @@ public class ApiKeyManager : IApiKeyManager
                 true,
                 Dashboard.Backend.DAL.Enums.Enums.LogType.ApiKey,
                 BLL.Helpers.GenericHelper.GetIPAddress(httpRequest),
-                newValue: addResponse.Data
+                newvalue: addResponse.Data
             );
         }
         catch { /* IP/log hatası claim eklemeyi engellemez */ }
@@ -389,7 +389,7 @@ public class ApiKeyManager : IApiKeyManager
                 true,
                 Dashboard.Backend.DAL.Enums.Enums.LogType.ApiKey,
                 BLL.Helpers.GenericHelper.GetIPAddress(httpRequest),
-                newValue: getResult.Data
+                newvalue: getResult.Data
             );
         }
         catch { /* IP/log hatası silmeyi engellemez */ }

@@ -173,7 +173,7 @@ namespace Dashboard.Backend.BLL.Managers
                         false,
                         LogType.Error,
                         GenericHelper.GetIPAddress(httpReq),
-                        log: result.message);
+                        oldvalue: result.message);
 
                 return result;
             }
@@ -192,7 +192,7 @@ namespace Dashboard.Backend.BLL.Managers
                                    false,
                                    LogType.Error,
                                    GenericHelper.GetIPAddress(httpReq),
-                                   log: result.message);
+                                   oldvalue: result.message);
 
                 return result;
             }
@@ -261,7 +261,7 @@ namespace Dashboard.Backend.BLL.Managers
             if (parts.Length < 3 || parts[0] != "dyno")
             {
                 res.success = false; res.message = "Geçersiz API key";
-                _logService.AddLog(null, "API_APIKEY", "MCP_LOGIN", null, false, LogType.Error, ip, log: "format");
+                _logService.AddLog(null, "API_APIKEY", "MCP_LOGIN", null, false, LogType.Error, ip, oldvalue: "format");
                 return res;
             }
 
@@ -273,7 +273,7 @@ namespace Dashboard.Backend.BLL.Managers
             if (keyResult == null || keyResult.Data == null)
             {
                 res.success = false; res.message = "Geçersiz API key";
-                _logService.AddLog(null, "API_APIKEY", "MCP_LOGIN", null, false, LogType.Error, ip, log: "notfound");
+                _logService.AddLog(null, "API_APIKEY", "MCP_LOGIN", null, false, LogType.Error, ip, oldvalue: "notfound");
                 return res;
             }
 
@@ -290,7 +290,7 @@ namespace Dashboard.Backend.BLL.Managers
                     Encoding.UTF8.GetBytes(stored)))
             {
                 res.success = false; res.message = "Geçersiz API key";
-                _logService.AddLog(null, "API_APIKEY", "MCP_LOGIN", keyResult.Data.API_ID, false, LogType.Error, ip, log: "hash");
+                _logService.AddLog(null, "API_APIKEY", "MCP_LOGIN", keyResult.Data.API_ID, false, LogType.Error, ip, oldvalue: "hash");
                 return res;
             }
 

@@ -85,7 +85,7 @@ namespace Dashboard.Backend.BLL.Managers
                     // .Result blocks the calling thread until the POST and the body read complete.
                     // A network error surfaces here as an AggregateException, and the finally
                     // block still disposes the form content.
-                    var jsonResult = client.PostAsync(RecaptchaVerifyUrl, content).Result.Content.ReadAsStringAsync().Result;
+                    var jsonResult = client.PostAsync(string.IsNullOrEmpty(captchaSettings.VerifyUrl) ? RecaptchaVerifyUrl : captchaSettings.VerifyUrl, content).Result.Content.ReadAsStringAsync().Result;
 
                     if (!string.IsNullOrWhiteSpace(jsonResult.ToString()))
                     {

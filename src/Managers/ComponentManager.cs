@@ -8,7 +8,6 @@ using Dashboard.Backend.BLL.Interfaces.Services;
 using Dashboard.Backend.DAL.DTO;
 using Dashboard.Backend.DAL.Entity;
 using Dashboard.Backend.DAL.Enums;
-using Dashboard.Backend.DAL.RequestModels.Page;
 using Microsoft.AspNetCore.Http;
 using Newtonsoft.Json;
 using System;

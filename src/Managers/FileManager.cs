@@ -6,9 +6,7 @@
  * active files in a folder so their FL_Order values run 1..n. Delete, rename, reorder and upload
  * failures go to the audit log through the log service.
  */
-using Dashboard.Backend.DAL.UOW;
 using Dashboard.Backend.BLL.Interfaces.Managers;
-using Dashboard.Backend.BLL.DTO.Common;
 using Dashboard.Backend.BLL.DTO.Request.File;
 using Microsoft.AspNetCore.Http;
 using Dashboard.Backend.DAL.Entity;
@@ -66,7 +64,7 @@ namespace Dashboard.Backend.BLL.Managers
             ServiceResult<DAL.Entity.File> fileResult = _fileService.GetById(input.id);
             if (fileResult != null && fileResult.Data != null)
             {
-                ServiceResult deleteResult = _fileService.Delete(fileResult.Data);
+                var deleteResult = _fileService.Delete(fileResult.Data);
                 if (deleteResult.Success)
                 {
                     string filePath;

@@ -1,5 +1,4 @@
 using AutoMapper;
-using Dashboard.Backend.BLL.DTO.Dashboard.FileType;
 using Dashboard.Backend.BLL.DTO.Request.FileType;
 using Dashboard.Backend.BLL.DTO.Response;
 using Dashboard.Backend.BLL.Helpers;

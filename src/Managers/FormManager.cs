@@ -1,4 +1,3 @@
-using Dashboard.Backend.BLL.DTO.Dashboard.Form;
 using Dashboard.Backend.BLL.DTO.Request.Form;
 using Dashboard.Backend.BLL.DTO.Response;
 using Dashboard.Backend.BLL.Helpers;

@@ -2,6 +2,7 @@ using Dashboard.Backend.BLL.DTO.Dashboard.Log;
 using Dashboard.Backend.BLL.DTO.Response;
 using Dashboard.Backend.BLL.Helpers;
 using Dashboard.Backend.BLL.Interfaces.Managers;
+using Dashboard.Backend.BLL.Interfaces.Repositories;
 using Dashboard.Backend.BLL.Interfaces.Services;
 using Dashboard.Backend.DAL.Entity;
 using Dashboard.Backend.DAL.Enums;
@@ -23,10 +24,33 @@ namespace Dashboard.Backend.BLL.Managers
 
         private readonly ILogService _logService;
         private readonly IUserService _userService;
-        public LogManager(ILogService logService, IUserService userService)
+        private readonly ILogRepository _logRepository;
+        public LogManager(ILogService logService, IUserService userService, ILogRepository logRepository)
         {
             _logService = logService;
             _userService = userService;
+            _logRepository = logRepository;
+        }
+
+        public GenericResponse<List<Log>> GetList(Expression<Func<Log, bool>> filter = null)
+        {
+            var result = _logService.GetList(filter);
+            return new GenericResponse<List<Log>> { success = result.Success, message = result.Message, data = result.Data };
+        }
+
+        public void AddLog(string userid, string _tableName, string _recordType, int? _recordID, bool _status, int _type, string _ipAddress, object oldvalue = null, object newvalue = null)
+        {
+            _logService.AddLog(userid, _tableName, _recordType, _recordID, _status, (Enums.LogType)_type, _ipAddress, oldvalue, newvalue);
+        }
+
+        public GenericResponse<object> Add(Log _log) => new GenericResponse<object> { success = true, data = _logRepository.Add(_log) };
+
+        public GenericResponse<object> Update(Log _log) => new GenericResponse<object> { success = true, data = _logRepository.Update(_log) };
+
+        public GenericResponse<object> Delete(Log _log)
+        {
+            _logRepository.Delete(_log);
+            return new GenericResponse<object> { success = true };
         }
 
         public async Task<GenericResponse<object>> GetByIdAsync(int id)
@@ -49,7 +73,7 @@ namespace Dashboard.Backend.BLL.Managers
             return resp;
         }
 
-        public GenericResponse<object> GetLogsAsync()
+        public async Task<GenericResponse<object>> GetLogsAsync()
         {
             GenericResponse<object> resp = new GenericResponse<object>();
             var result = _logService.GetList(null);

@@ -1,7 +1,5 @@
 using Dashboard.Backend.BLL.Caching.Interface;
-using Dashboard.Backend.BLL.DTO.Request.PageServices;
 using Dashboard.Backend.BLL.DTO.Response;
-using Dashboard.Backend.BLL.DTO.Response.ImageService;
 using Dashboard.Backend.BLL.DTO.Response.PageServices;
 using Dashboard.Backend.BLL.Interfaces.Managers;
 using Dashboard.Backend.BLL.Interfaces.Services;

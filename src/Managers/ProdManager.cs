@@ -1,8 +1,4 @@
 using Dashboard.Backend.BLL.DTO.Config;
-using Dashboard.Backend.BLL.DTO.Request.Prod.Khq;
-using Dashboard.Backend.BLL.DTO.Response.Prod.Khq;
-using Dashboard.Backend.BLL.DTO.Response.Prod.Khq.ChildProduct;
-using Dashboard.Backend.BLL.DTO.Response.Prod.Khq.Option;
 using Dashboard.Backend.BLL.Helpers;
 using Dashboard.Backend.BLL.Interfaces.Services;
 using Microsoft.Extensions.Configuration;

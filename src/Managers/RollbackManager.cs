@@ -10,7 +10,7 @@
  */
 using Dashboard.Backend.BLL.Constant;
 using Dashboard.Backend.BLL.DTO.Config;
-using Dashboard.Backend.BLL.DTO.Request.Publish.PContainer;
+using static Dashboard.Backend.BLL.DTO.Request.Publish.PContainer;
 using Dashboard.Backend.BLL.DTO.Response;
 using Dashboard.Backend.BLL.DTO.Version;
 using Dashboard.Backend.BLL.Interfaces.Managers;
@@ -18,8 +18,8 @@ using Dashboard.Backend.BLL.Interfaces.Repositories;
 using Dashboard.Backend.BLL.Interfaces.Services;
 using Dashboard.Backend.DAL.Data.Services;
 using Dashboard.Backend.DAL.Entity;
-using Entities.Dtos.PPage;
-using Entities.Dtos.PPcom;
+using static Entities.Dtos.PPage;
+using static Entities.Dtos.PPcom;
 using Microsoft.EntityFrameworkCore;
 using Newtonsoft.Json;
 
@@ -403,9 +403,9 @@ SET IDENTITY_INSERT [dbo].[PCOM_PAGE_COMPONENT] OFF;");
             var pageResult = TryParseSyncResult(_publishSyncClient.Post(
                 nextServer + "/publish/syncpage",
                 snapshot.Page,
-                publishUsername: publishUsername,
-                publishPassword: publishPassword,
-                getPathRemote: "", getPathLocal: ""));
+                userToken: "",
+                username: publishUsername,
+                password: publishPassword));
             if (!pageResult.Item1)
             {
                 failures.Add("Sayfa senkronizasyonu başarısız: " + pageResult.Item2);
@@ -431,9 +431,9 @@ SET IDENTITY_INSERT [dbo].[PCOM_PAGE_COMPONENT] OFF;");
                 var containerResult = TryParseSyncResult(_publishSyncClient.Post(
                     nextServer + "/publish/synccontainer",
                     containerModel,
-                    publishUsername: publishUsername,
-                    publishPassword: publishPassword,
-                    getPathRemote: "", getPathLocal: ""));
+                    userToken: "",
+                    username: publishUsername,
+                    password: publishPassword));
                 if (!containerResult.Item1)
                 {
                     failures.Add($"Container#{container.Id} senkronizasyonu başarısız: {containerResult.Item2}");
@@ -447,9 +447,9 @@ SET IDENTITY_INSERT [dbo].[PCOM_PAGE_COMPONENT] OFF;");
                 var pcomResult = TryParseSyncResult(_publishSyncClient.Post(
                     nextServer + "/publish/syncpcom",
                     pcom,
-                    publishUsername: publishUsername,
-                    publishPassword: publishPassword,
-                    getPathRemote: "", getPathLocal: ""));
+                    userToken: "",
+                    username: publishUsername,
+                    password: publishPassword));
                 if (!pcomResult.Item1)
                 {
                     failures.Add($"Pcom#{pcom.id} ({pcom.name}) senkronizasyonu başarısız: {pcomResult.Item2}");
@@ -487,9 +487,9 @@ SET IDENTITY_INSERT [dbo].[PCOM_PAGE_COMPONENT] OFF;");
                 var removeContainerResult = TryParseSyncResult(_publishSyncClient.Post(
                     nextServer + "/publish/synccontainer",
                     removeContainerModel,
-                    publishUsername: publishUsername,
-                    publishPassword: publishPassword,
-                    getPathRemote: "", getPathLocal: ""));
+                    userToken: "",
+                    username: publishUsername,
+                    password: publishPassword));
                 if (!removeContainerResult.Item1)
                 {
                     failures.Add($"Container#{id} prod'dan kaldırılamadı: {removeContainerResult.Item2}");
@@ -512,9 +512,9 @@ SET IDENTITY_INSERT [dbo].[PCOM_PAGE_COMPONENT] OFF;");
                 var removePcomResult = TryParseSyncResult(_publishSyncClient.Post(
                     nextServer + "/publish/syncpcom",
                     removePcomModel,
-                    publishUsername: publishUsername,
-                    publishPassword: publishPassword,
-                    getPathRemote: "", getPathLocal: ""));
+                    userToken: "",
+                    username: publishUsername,
+                    password: publishPassword));
                 if (!removePcomResult.Item1)
                 {
                     failures.Add($"Pcom#{id} prod'dan kaldırılamadı: {removePcomResult.Item2}");

@@ -1,7 +1,7 @@
 using Dashboard.Backend.BLL.Interfaces.Repositories;
 using Dashboard.Backend.DAL.Data.Services;
 using Dashboard.Backend.DAL.Entity;
-using System.Data.Entity;
+using Microsoft.EntityFrameworkCore;
 
 namespace Dashboard.Backend.BLL.Repositories
 {

@@ -7,7 +7,7 @@ using System;
 
 namespace Dashboard.Backend.BLL.Repositories
 {
-    public class MenuRepository : GenericRepository<Menu, DashboardContext>, IMenuRepository
+    public partial class MenuRepository : GenericRepository<Menu, DashboardContext>, IMenuRepository
     {
         public ServiceResult<object> Command(string script)
         {

@@ -7,7 +7,7 @@ namespace Dashboard.Backend.BLL.Repositories
     /// <summary>
     /// Adds nothing to the generic repository for Menu.
     /// </summary>
-    public class MenuRepository : GenericRepository<Menu, DashboardContext>, IMenuRepository
+    public partial class MenuRepository : GenericRepository<Menu, DashboardContext>, IMenuRepository
     {
     }
 }

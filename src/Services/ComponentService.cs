@@ -226,6 +226,26 @@ namespace Dashboard.Backend.BLL.Services
             return new ServiceResult<Component>();
         }
 
+        public ServiceResult<List<Component>> GetListFull() => GetList();
+
+        /// <summary>
+        /// A component whose parent is id, with its parent, children and type loaded.
+        /// </summary>
+        public ServiceResult<Component> GetParentComponentList(int? id)
+        {
+            var component = id.HasValue ? _repository.GetComponentByParentId(id.Value) : null;
+            return new ServiceResult<Component> { Success = component != null, Data = component };
+        }
+
+        /// <summary>
+        /// The component with its parent, children and type loaded.
+        /// </summary>
+        public ServiceResult<Component> GetComponentProperty(int id)
+        {
+            var component = _repository.GetDetail(id);
+            return new ServiceResult<Component> { Success = component != null, Data = component };
+        }
+
         public ServiceResult<bool> IsExist(int id)
         {
             if (_repository.Get(t => t.COM_ID == id) != null)

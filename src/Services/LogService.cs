@@ -136,7 +136,7 @@ namespace Dashboard.Backend.BLL.Services
             }
         }
 
-        public Task<(List<Log> logs, int totalCount)> GetPagedListAsync(Expression<Func<Log, bool>> filter, int page, int itemCount)
+        public Task<(List<Log> items, int totalCount)> GetPagedListAsync(Expression<Func<Log, bool>> filter, int page, int itemCount)
         {
             // Invalid arguments are corrected rather than rejected: page 0 becomes 1 and itemCount
             // 0 becomes 30.

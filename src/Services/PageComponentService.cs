@@ -68,6 +68,19 @@ namespace Dashboard.Backend.BLL.Services
             return response;
         }
 
+        public ServiceResult<object> DeleteAll(List<PageComponent> book) => Remove(book);
+
+        public ServiceResult<object> Remove(List<PageComponent> list)
+        {
+            list.ForEach(_pageComponentRepository.Delete);
+            return new ServiceResult<object> { Success = true };
+        }
+
+        /// <summary>
+        /// The page's top-level placed components.
+        /// </summary>
+        public ServiceResult<List<PageComponent>> GetPageParentPcoms(int pageId) => GetList(t => t.PCOM_PageID == pageId && t.PCOM_ParentID == null);
+
         public ServiceResult<PageComponent> Update(PageComponent book)
         {
             var response = new ServiceResult<PageComponent>();

@@ -3,7 +3,6 @@ using Dashboard.Backend.BLL.Interfaces.Repositories;
 using Dashboard.Backend.BLL.Interfaces.Services;
 using Dashboard.Backend.DAL.DTO.Page;
 using Dashboard.Backend.DAL.Entity;
-using Dashboard.Backend.DAL.Repositories;
 using Microsoft.AspNetCore.Http;
 using Microsoft.EntityFrameworkCore;
 using Newtonsoft.Json;
@@ -174,7 +173,7 @@ namespace Dashboard.Backend.BLL.Services
             return _pageRepository.Get(p => p.PAG_Slug == slug);
         }
 
-        public ServiceResult<List<Page>> GetPageListByParentId(int? id)
+        public List<Page> GetPageListByParentId(int? id)
         {
             var result = new ServiceResult<List<Page>>();
             // Preview calls GetFullUrlForPage inside Select, which issues a query per row. Success
@@ -202,7 +201,7 @@ namespace Dashboard.Backend.BLL.Services
                 result.Data = pages;
                 result.Success = true;
             }
-            return result;
+            return result.Data;
         }
 
         /// <summary>

@@ -7,7 +7,6 @@ using Dashboard.Backend.BLL.DTO.Response;
 using Dashboard.Backend.DAL.Entity;
 using Dashboard.Backend.BLL.Interfaces.Services;
 using Dashboard.Backend.BLL.Interfaces.Repositories;
-using Dashboard.Backend.DAL.Interfaces;
 
 namespace Dashboard.Backend.BLL.Services
 {

@@ -4,6 +4,7 @@ using Dashboard.Backend.BLL.Interfaces.Repositories;
 using Dashboard.Backend.BLL.Interfaces.Services;
 using Dashboard.Backend.DAL.DTO.Container;
 using Dashboard.Backend.DAL.Entity;
+using File = Dashboard.Backend.DAL.Entity.File;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;

@@ -7,7 +7,7 @@ using System.Text;
 using Dashboard.Backend.BLL.Constant;
 using Dashboard.Backend.BLL.DTO.Config;
 using Dashboard.Backend.BLL.DTO.Response;
-using Dashboard.Backend.BLL.Entities.Dtos.PFile;
+using static Entities.Dtos.PFile;
 using Dashboard.Backend.BLL.Helpers;
 using Dashboard.Backend.BLL.Interfaces.Services;
 using Dashboard.Backend.BLL.Utilities;
@@ -134,7 +134,7 @@ namespace Dashboard.Backend.BLL.Services
         /// Verilen linkleri hedef sunucuya yükler (upload modu değilse no-op;
         /// yükleme başarısızsa (false, hata mesajı) döner).
         /// </summary>
-        public (bool success, string error) UploadFilesIfEnabled(string targetServer, IEnumerable<string> links, bool onlyMissing = false, string prevCMSServer = "")
+        public (bool success, string message) UploadFilesIfEnabled(string targetServer, IEnumerable<string> links, bool onlyMissing = false, string prevCMSServer = "")
         {
             var linkList = links?.Where(l => !string.IsNullOrWhiteSpace(l)).Distinct().ToList() ?? new List<string>();
 

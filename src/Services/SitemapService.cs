@@ -4,8 +4,6 @@ using System.Threading.Tasks;
 using Dashboard.Backend.BLL.Caching.Interface;
 using Dashboard.Backend.BLL.Interfaces.Repositories;
 using Dashboard.Backend.BLL.Interfaces.Services;
-using Dashboard.Backend.BLL.RedisDB;
-using Dashboard.Backend.DAL.Context;
 using Dashboard.Backend.DAL.Entity;
 using Dashboard.Backend.DAL.Models;
 using Microsoft.AspNetCore.Http;

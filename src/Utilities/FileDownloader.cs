@@ -33,7 +33,7 @@ namespace Dashboard.Backend.BLL.Utilities
             return candidate;
         }
 
-        public static async Task<string> FileDownloadForPublishAsync(string filename, BaseConfig _config, ProxyConfig _proxy, RemoteServerSettings? _servers)
+        public static async Task<string> FileDownloadForPublishAsync(string filename, BaseConfig _config, ProxySetting _proxy, RemoteServerSettings? _servers)
         {
             var uploadPath = _config.UploadPath;
             // With no server settings this stays empty, so a missing local file throws below

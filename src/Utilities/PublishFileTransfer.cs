@@ -10,9 +10,9 @@ using System.Threading.Tasks;
 using System.Net.Http.Headers;
 using Dashboard.Backend.BLL.DTO.Config;
 using Dashboard.Backend.BLL.Helpers;
-using Dashboard.Backend.Entities.Dtos.PFile;
-using Dashboard.Backend.Entities.Dtos.PMenu;
-using Dashboard.Backend.Entities.Dtos.PPcom;
+using static Entities.Dtos.PFile;
+using static Entities.Dtos.PMenu;
+using static Entities.Dtos.PPcom;
 using Microsoft.Extensions.Logging;
 using Newtonsoft.Json;
 

@@ -30,4 +30,5 @@ public class BaseConfig
     public string PublishProxy { get; set; }
     public string UploadPathUsername { get; set; }
     public string UploadPathPassword { get; set; }
+    public string? FilePublishMode { get; set; }
 }

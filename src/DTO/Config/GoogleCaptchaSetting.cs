@@ -9,4 +9,8 @@ public class GoogleCaptchaSetting
     public bool Check { get; set; }
     public string SiteKey { get; set; }
     public string SecretKey { get; set; }
+    /// <summary>
+    /// Where the token is verified; empty means Google's siteverify address.
+    /// </summary>
+    public string VerifyUrl { get; set; }
 }

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
-using Entities.Dtos.PPage;
-using Entities.Dtos.PPcom;
+using static Entities.Dtos.PPage;
+using static Entities.Dtos.PPcom;
 
 namespace Dashboard.Backend.BLL.DTO.Version
 {

@@ -151,7 +151,7 @@ namespace Entities.Dtos
             /// downloader's result before the script is built, and the call blocks until the
             /// download finishes.
             /// </summary>
-            public static SqlScript InsertScriptFromFileModel(FileModel file, BaseConfig? _config, ProxyConfig? _proxy, RemoteServerSettings? _servers)
+            public static SqlScript InsertScriptFromFileModel(FileModel file, BaseConfig? _config, ProxySetting? _proxy, RemoteServerSettings? _servers)
             {
                 if (file is not null && !string.IsNullOrEmpty(file.link))
                 {
@@ -229,7 +229,7 @@ namespace Entities.Dtos
             /// </summary>
             public static SqlScript DeleteScriptFromFL_FILE(int? id)
             {
-                SqlScript sqlScript = [];
+                SqlScript sqlScript = new();
 
                 if (id.HasValue)
                 {

@@ -211,7 +211,7 @@ namespace Entities.Dtos
                 return menu;
             }
 
-            public static SqlScript InsertScriptFromMenuModel(MenuModel menu, BaseConfig? _config, ProxyConfig? _proxy, RemoteServerSettings? _servers)
+            public static SqlScript InsertScriptFromMenuModel(MenuModel menu, BaseConfig? _config, ProxySetting? _proxy, RemoteServerSettings? _servers)
             {
                 // An empty target falls back to "_self".
                 var target = "_self";
@@ -245,7 +245,7 @@ namespace Entities.Dtos
             /// </summary>
             public static SqlScript DeleteScriptFromMNU_MENU(int? id)
             {
-                SqlScript sqlScript = [];
+                SqlScript sqlScript = new();
 
                 if (id.HasValue)
                 {

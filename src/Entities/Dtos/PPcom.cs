@@ -6,7 +6,7 @@ using Dashboard.Backend.BLL.DTO.Config;
 using Dashboard.Backend.BLL.DTO.Request.Publish;
 using Dashboard.Backend.BLL.Utilities;
 using Dashboard.Backend.BLL.Helpers;
-using Dashboard.Backend.BLL.DTO.Request.Publish.PContainer;
+using static Dashboard.Backend.BLL.DTO.Request.Publish.PContainer;
 using System.Collections.Generic;
 
 namespace Entities.Dtos
@@ -116,7 +116,7 @@ namespace Entities.Dtos
             public static SqlScript InsertScriptFromPcomModel(
                 PPcom.PcomModel model,
                 BaseConfig _config,
-                ProxyConfig _proxy,
+                ProxySetting _proxy,
                 RemoteServerSettings _servers,
                 bool clearAddedNewComIds = false,
                 List<string>? downloadErrors = null)

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.Json.Serialization;
-using Dashboard.Backend.BLL.Common.Utilities.Results;
 using Dashboard.Backend.BLL.DTO.Config;
 using Dashboard.Backend.BLL.Helpers;
 using Dashboard.Backend.DAL.Entity;

@@ -4,8 +4,6 @@
  */
 using System.Threading.Tasks;
 using Dashboard.Backend.BLL.DTO.Dashboard.ViewModel;
-using Dashboard.Backend.BLL.DTO.Request.PageComponent;
-using Dashboard.Backend.BLL.DTO.Request.Packages;
 using Dashboard.Backend.BLL.DTO.Response;
 using Dashboard.Backend.BLL.Managers;
 using Dashboard.Backend.DAL.Entity;

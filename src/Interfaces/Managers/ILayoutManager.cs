@@ -1,7 +1,6 @@
 /*
  * Fetches the site layout asynchronously for a given language code.
  */
-using Dashboard.Backend.BLL.DTO.Loyout;
 using Dashboard.Backend.BLL.DTO.Response;
 
 namespace Dashboard.Backend.BLL.Interfaces.Managers

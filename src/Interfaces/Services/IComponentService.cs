@@ -24,11 +24,6 @@ namespace Dashboard.Backend.BLL.Interfaces.Services
         public ServiceResult<Component> GetParentComponent(int? parentId);
         public ServiceResult<Component> GetParentComponentList(int? id);
         public ServiceResult<Component> GetComponentProperty(int id);
-        /// <summary>
-        /// Unlike the other members, this returns a bare string and takes a PageComponent and a
-        /// value rather than a Component.
-        /// </summary>
-        public string GetComponentDropdownKey(PageComponent pcom, string value);
         public ServiceResult<Component> Add(Component component);
         public ServiceResult<Component> Update(Component component);
         /// <summary>

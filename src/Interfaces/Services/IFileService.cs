@@ -3,7 +3,7 @@
  * nullable value inside ServiceResult.
  */
 using Dashboard.Backend.BLL.DTO.Response;
-using Dashboard.Backend.BLL.DTO.Response.File;
+using File = Dashboard.Backend.DAL.Entity.File;
 using Dashboard.Backend.DAL.Entity;
 using Microsoft.AspNetCore.Http;
 using System.Linq.Expressions;

@@ -8,6 +8,7 @@ using Dashboard.Backend.BLL.DTO.Request.Publish;
 using Dashboard.Backend.BLL.DTO.Response;
 using Dashboard.Backend.BLL.Helpers;
 using Dashboard.Backend.DAL.Entity;
+using File = Dashboard.Backend.DAL.Entity.File;
 
 namespace Dashboard.Backend.BLL.Interfaces.Services
 {

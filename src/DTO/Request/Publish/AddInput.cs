@@ -9,5 +9,6 @@ namespace Dashboard.Backend.BLL.DTO.Request.Publish
         public int id { get; set; }
         public string note { get; set; }
         public int? containerId { get; set; }
+        public bool onlyPage { get; set; }
     }
 }

@@ -1,11 +1,11 @@
 using System;
 using Dashboard.Backend.DAL.Entity;
 using System.Text.Json;
-using Entities.Dtos.PPage;
-using Entities.Dtos.PMenu;
-using Entities.Dtos.PFile;
-using Entities.Dtos.PSetting;
-using Entities.Dtos.PPcom;
+using static Entities.Dtos.PPage;
+using static Entities.Dtos.PMenu;
+using static Entities.Dtos.PFile;
+using static Entities.Dtos.PSetting;
+using static Entities.Dtos.PPcom;
 using System.Collections.Generic;
 using Newtonsoft.Json;
 using Dashboard.Backend.DAL.DTO.Container;

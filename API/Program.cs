@@ -1,0 +1,44 @@
+using Dashboard.Backend.API;
+using Dashboard.Backend.BLL;
+using Dashboard.Backend.BLL.Managers.Utilities;
+using Dashboard.Backend.BLL.Security.Jwt;
+using Dashboard.Backend.DAL.Data.Services;
+using Microsoft.AspNetCore.Authentication.JwtBearer;
+
+var builder = WebApplication.CreateBuilder(args);
+
+builder.Services.AddBLLServices(builder.Configuration);
+
+// What the BLL's constructors take and AddBLLServices leaves out.
+builder.Services.AddHttpClient("HttpClientWithSSLUntrusted")
+    .ConfigurePrimaryHttpMessageHandler(() => new HttpClientHandler
+    {
+        ServerCertificateCustomValidationCallback = HttpClientHandler.DangerousAcceptAnyServerCertificateValidator
+    });
+builder.Services.AddAutoMapper(cfg => cfg.AddProfile<MappingProfile>());
+builder.Services.AddMemoryCache();
+
+var tokenOptions = builder.Configuration.GetSection("TokenOptions").Get<TokenOptions>();
+builder.Services.AddAuthentication(JwtBearerDefaults.AuthenticationScheme)
+    .AddJwtBearer(options =>
+    {
+        // Claim names stay as TokenHelper writes them ("id", "email", "Permissions", "Pages").
+        options.MapInboundClaims = false;
+        options.TokenValidationParameters = TokenHelper.ValidationParameters(tokenOptions);
+    });
+builder.Services.AddAuthorization();
+
+var app = builder.Build();
+
+using (var db = new DashboardContext())
+{
+    db.Database.EnsureCreated();
+}
+Seed.Run();
+
+app.UseAuthentication();
+app.UseAuthorization();
+
+app.Run();
+
+public partial class Program { }

@@ -1,0 +1,9 @@
+using Dashboard.Backend.DAL.Contracts;
+using Dashboard.Backend.DAL.Entity;
+
+namespace Dashboard.Backend.BLL.Interfaces.Repositories
+{
+    public interface IFormDataRepository : IRepository<FormData>
+    {
+    }
+}
