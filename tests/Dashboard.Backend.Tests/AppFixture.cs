@@ -1,3 +1,6 @@
+using Dashboard.Backend.API;
+using Dashboard.Backend.BLL.DTO.Request.Auth;
+using Dashboard.Backend.BLL.Interfaces.Managers;
 using Dashboard.Backend.StandIn;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Http;
@@ -30,6 +33,21 @@ namespace Dashboard.Backend.Tests
             Environment.SetEnvironmentVariable("ConnectionStrings__liveDb", $"Data Source={Path.Combine(Root, "dashboard.db")}");
             Environment.SetEnvironmentVariable("BaseConfig__UploadPath", Path.Combine(Root, "uploads"));
             Environment.SetEnvironmentVariable("GeneralSettings__formFilePath", Path.Combine(Root, "forms"));
+            Environment.SetEnvironmentVariable("BaseConfig__MailTempPath", Path.Combine(Root, "mail"));
+
+            // The program's outside servers all point at the stand-in app.
+            var standIn = StandIn.Services.GetRequiredService<StandInSettings>();
+            Environment.SetEnvironmentVariable("BaseConfig__NextServer", StandInUrl);
+            Environment.SetEnvironmentVariable("BaseConfig__PrevServer", StandInUrl + "/");
+            Environment.SetEnvironmentVariable("BaseConfig__UploadPathUsername", standIn.NextCmsUsername);
+            Environment.SetEnvironmentVariable("BaseConfig__UploadPathPassword", standIn.NextCmsPassword);
+            Environment.SetEnvironmentVariable("BaseConfig__CacheClearUrl", StandInUrl);
+            Environment.SetEnvironmentVariable("BaseConfig__CacheClearFEUrl", StandInUrl);
+            Environment.SetEnvironmentVariable("BaseConfig__CacheToken", standIn.CacheToken);
+            Environment.SetEnvironmentVariable("BaseConfig__feCacheClearKey", standIn.FeCacheSecret);
+            Environment.SetEnvironmentVariable("BaseConfig__CacheBasicAuthUsername", standIn.CacheBasicUsername);
+            Environment.SetEnvironmentVariable("BaseConfig__CacheBasicAuthPassword", standIn.CacheBasicPassword);
+            Environment.SetEnvironmentVariable("GoogleCaptcha__SecretKey", standIn.CaptchaSecret);
             Environment.SetEnvironmentVariable("GoogleCaptcha__VerifyUrl", StandInUrl + "/recaptcha/api/siteverify");
 
             Factory = new WebApplicationFactory<Program>();
@@ -37,6 +55,18 @@ namespace Dashboard.Backend.Tests
         }
 
         public IServiceScope Scope() => Factory.Services.CreateScope();
+
+        public StandInStore Store => StandIn.Services.GetRequiredService<StandInStore>();
+
+        /// <summary>
+        /// Signs in through AuthManager.LoginAsync and returns the access token.
+        /// </summary>
+        public async Task<string> Token(string email = Seed.AdminEmail, string password = Seed.AdminPassword)
+        {
+            using var scope = Scope();
+            var result = await Get<IAuthManager>(scope).LoginAsync(new UserForLoginDto { Email = email, Password = password }, Request());
+            return result.data.Token;
+        }
 
         public T Get<T>(IServiceScope scope) => scope.ServiceProvider.GetRequiredService<T>();
 
