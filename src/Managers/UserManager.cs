@@ -191,7 +191,7 @@ namespace Dashboard.Backend.BLL.Managers
             GenericResponse<object> response = new GenericResponse<object>();
 
             var requestUser = _userService.GetById(requestUserId);
-            if (requestUser == null)
+            if (requestUser?.Data == null)
             {
                 response.message = "İstek yapan kullanıcı veritabanında bulunamadı";
                 return response;
@@ -209,7 +209,7 @@ namespace Dashboard.Backend.BLL.Managers
             }
 
             var findedUser = _userService.GetById(userDto.id);
-            if (findedUser == null)
+            if (findedUser?.Data == null)
             {
                 response.message = "Güncellenecek kullanıcı veritabanında bulunamadı";
                 return response;

@@ -81,8 +81,11 @@ namespace Dashboard.Backend.Tests
         }
 
         /// <summary>Audit rows written after <paramref name="after"/> for this table and action.</summary>
-        public static List<Log> Logs(int after, string table, string action) =>
-            Rows<Log>(l => l.LOG_ID > after).Where(l => l.LOG_Value.Contains($"\"{table}\"") && l.LOG_Value.Contains($"\"{action}\"")).ToList();
+        public static List<Log> Logs(int after, string table, string action = null) =>
+            Rows<Log>(l => l.LOG_ID > after).Where(l => Value(l)["tableName"].ToString() == table && (action == null || Value(l)["recordType"].ToString() == action)).ToList();
+
+        /// <summary>The audit row's LOG_Value: tableName, recordType, recordID, status.</summary>
+        public static JObject Value(Log log) => JObject.Parse(log.LOG_Value);
 
         public static JToken Json(object data) => JToken.FromObject(data);
     }
