@@ -128,7 +128,7 @@ namespace Dashboard.Backend.BLL.Managers
                 foreach (var file in fileList.Data)
                 {
                     string filePath;
-                    if (SafePathHelper.TryCombine(_configuration["BaseConfig:UploadPath"].Replace("\\uploads", ""), file.FL_Link, out filePath) && System.IO.File.Exists(filePath))
+                    if (SafePathHelper.TryCombine(_configuration["BaseConfig:UploadPath"].Replace(Path.DirectorySeparatorChar + "uploads", ""), file.FL_Link, out filePath) && System.IO.File.Exists(filePath))
                     {
                         FileInfo fileInfo = new FileInfo(filePath);
                         file.FileSize = fileInfo.Length;
@@ -195,7 +195,7 @@ namespace Dashboard.Backend.BLL.Managers
                 foreach (var file in fileList.Data)
                 {
                     string filePath;
-                    if (SafePathHelper.TryCombine(_configuration["BaseConfig:UploadPath"].Split(',')[0].Replace("\\uploads", ""), file.FL_Link, out filePath) && System.IO.File.Exists(filePath))
+                    if (SafePathHelper.TryCombine(_configuration["BaseConfig:UploadPath"].Split(',')[0].Replace(Path.DirectorySeparatorChar + "uploads", ""), file.FL_Link, out filePath) && System.IO.File.Exists(filePath))
                     {
                         FileInfo fileInfo = new FileInfo(filePath);
                         file.FileSize = fileInfo.Length;
@@ -543,7 +543,7 @@ namespace Dashboard.Backend.BLL.Managers
                 if (mainfolder == null || mainfolder.Data == null)
                 {
                     var menu = _menuService.GetById(vm.dataID!.Value);
-                    if (menu != null)
+                    if (menu?.Data != null)
                     {
                         FileType folder = new FileType()
                         {
@@ -636,7 +636,7 @@ namespace Dashboard.Backend.BLL.Managers
                 if (pagefolder == null || pagefolder.Data == null)
                 {
                     var component = _componentService.GetById(vm.dataID!.Value);
-                    if (component != null)
+                    if (component?.Data != null)
                     {
                         FileType folder = new FileType()
                         {
