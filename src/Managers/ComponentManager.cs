@@ -81,7 +81,7 @@ namespace Dashboard.Backend.BLL.Managers
         {
             GenericResponse<object> response = new GenericResponse<object>();
             var getComponent = _componentService.GetById(componentID);
-            if (getComponent == null)
+            if (!getComponent.Success)
             {
                 response.success = false;
                 response.message = "Component bulunamadı";
@@ -108,9 +108,10 @@ namespace Dashboard.Backend.BLL.Managers
         /// </summary>
         private void ComponentSil(Component component)
         {
-            if (component.SubComponents != null && component.SubComponents.Count() > 0)
+            var subComponents = _componentService.GetList(x => x.COM_ParentID == component.COM_ID).Data;
+            if (subComponents != null && subComponents.Count() > 0)
             {
-                foreach (var subcomponent in component.SubComponents)
+                foreach (var subcomponent in subComponents)
                 {
                     ComponentSil(subcomponent);
                 }
@@ -133,10 +134,11 @@ namespace Dashboard.Backend.BLL.Managers
         public GenericResponse<object> Create(ComponentViewModel viewModel, int userid, HttpRequest httpRequest)
         {
             GenericResponse<object> response = new GenericResponse<object>();
-           
+            if (viewModel.ComponentDto.ParentId == 0)
+                viewModel.ComponentDto.ParentId = null;
 
             // Slug uniqueness is checked among siblings: a child is checked under its parent, and
-            // a root component is checked with 0 as the parent argument.
+            // a root component among the other roots (stored with a null parent).
             if (viewModel.ComponentDto.ParentId != null)
             {
                 if (_componentService.IsSlugExist(viewModel.ComponentDto.Slug, (int)viewModel.ComponentDto.ParentId).Data)
@@ -145,7 +147,7 @@ namespace Dashboard.Backend.BLL.Managers
                     return response;
                 }
             }
-            else if (_componentService.IsSlugExist(viewModel.ComponentDto.Slug, 0).Data)
+            else if (_componentService.IsSlugExist(viewModel.ComponentDto.Slug, null).Data)
             {
                 response.message = "Slug baska bir sayfada kullaniliyor";
                 return response;

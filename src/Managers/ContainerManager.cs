@@ -323,11 +323,7 @@ namespace Dashboard.Backend.BLL.Managers
                 }
             }
 
-            // The row is deleted only when the list of child containers read before the recursion
-            // was empty, so a container that had children is not deleted in this call even after
-            // its children are gone.
-            if(!containers.Any())
-                _containerService.Delete(container);
+            _containerService.Delete(container);
         }
 
         /// <summary>
