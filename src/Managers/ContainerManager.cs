@@ -127,9 +127,8 @@ namespace Dashboard.Backend.BLL.Managers
                     res.message = "Default Container ismi değiştirilemez";
                     return res;
                 }
-                // oldValue refers to the same object that is changed below, so the logged old and
-                // new values show the same name.
-                var oldValue = containerService;
+                // A copy taken before the entity is changed below, so the log keeps the old name.
+                var oldValue = new ContainerDto(containerService.Data);
                 containerService.Data.CON_Name = model.Name;
                 containerService.Data.CON_Slug = GenericHelper.CreatorSlug(model.Name);
                 containerService.Data.CON_CSS = model.CSS;
@@ -203,9 +202,8 @@ namespace Dashboard.Backend.BLL.Managers
             var container = _containerService.GetById(containerId);
             if(container.Success)
             {
-                // oldValue is the same instance as the updated entity, so the log's old value
-                // already holds the new order.
-                var oldValue = container.Data;
+                // A copy taken before the order is changed, so the log keeps the old order.
+                var oldValue = new ContainerDto(container.Data);
                 container.Data.CON_Order = order;
                 _containerService.Update(container.Data);
 

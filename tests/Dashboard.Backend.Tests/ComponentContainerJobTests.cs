@@ -152,7 +152,7 @@ namespace Dashboard.Backend.Tests
             var img = Com("img", root.COM_ID);
             Assert.Equal(2, Com("text", root.COM_ID).COM_Order);
             Assert.Equal("alt", Com("alt", img.COM_ID).COM_Slug);
-            Assert.Equal(false, root.COM_ShowInList);
+            Assert.False(root.COM_ShowInList);
 
             // Batch: the first entry is made, the second reuses a root slug and ends the batch, the third is never tried.
             var first = LayoutData.U("batch");
@@ -322,7 +322,8 @@ namespace Dashboard.Backend.Tests
             Assert.Equal(("Sağ Kolon", "sag-kolon", "narrow"), (renamed.CON_Name, renamed.CON_Slug, renamed.CON_CSS));
             var version = Assert.Single(LayoutData.Rows(db => db.VRS_VERSION.Where(v => v.VRS_EntityType == 1 && v.VRS_EntityID == page.PAG_ID)));
             Assert.Contains("sag-kolon", version.VRS_Object);
-            Assert.Single(LayoutData.Audit("CON_CONTAINER", "EDIT-NAME", sub.Id));
+            var renameLog = Assert.Single(LayoutData.Audit("CON_CONTAINER", "EDIT-NAME", sub.Id));
+            Assert.Equal(("Yan Şerit", "Sağ Kolon"), ((string)JObject.Parse(renameLog.LOG_OldValue)["Name"], (string)JObject.Parse(renameLog.LOG_NewValue)["Name"]));
 
             // J27: the default container keeps its name; an unknown id is a plain failure.
             var def = manager.Add(new CreateContainerDto { PageId = page.PAG_ID, Name = "Default Container", Status = 1 }, 2, request).data;
@@ -334,6 +335,7 @@ namespace Dashboard.Backend.Tests
             // J28
             Assert.True(manager.UpdateOrder(sub.Id, 9, 2, request).success);
             Assert.Equal(9, LayoutData.Rows(db => db.CON_CONTAINER.Where(c => c.CON_ID == sub.Id)).Single().CON_Order);
+            Assert.Equal(1, (int)JObject.Parse(Assert.Single(LayoutData.Audit("CON_CONTAINER", "EDIT-ORDER", sub.Id)).LOG_OldValue)["Order"]);
             Assert.False(manager.UpdateOrder(int.MaxValue, 9, 2, request).success);
 
             // J29: the main container goes with its sub container and the placements in both.
