@@ -112,7 +112,7 @@ namespace Dashboard.Backend.BLL.Services
             if (page != null)
             {
                 retVal = page.PAG_Slug;
-                while (page.PAG_ParentID.HasValue)
+                while (page != null && page.PAG_ParentID.HasValue)
                 {
                     page = _pageRepository.Table(t => t.PAG_ID == page.PAG_ParentID.Value).Include(t => t.PageSubList).FirstOrDefault();
                     if (page != null)
@@ -253,7 +253,7 @@ namespace Dashboard.Backend.BLL.Services
 
         /// <summary>
         /// Enriches every page with its type, full slug, components and language list. fullslug is
-        /// not read here. A page whose type id matches no PageType throws on pageType access.
+        /// not read here. A page whose type id matches no PageType gets no components.
         /// </summary>
         public ServiceResult<List<Page>> GetList(bool? isAutoCompleteSearch = false, bool? fullslug = false, bool withlang = false)
         {
@@ -264,12 +264,12 @@ namespace Dashboard.Backend.BLL.Services
                 var pageType = pageTypes.FirstOrDefault(x => x.PGT_ID == item.PAG_TypeID);
                 item.PageType = pageType;
                 item.Preview = GetFullSlug(item);
-                if (pageType.PGT_Components != null)
+                if (pageType?.PGT_Components != null)
                     item.PageComponents = pageType.PGT_Components.Split(',');
                 // An empty language value is replaced with a serialized LanguageList for the page
                 // id.
                 item.PAG_Language = string.IsNullOrEmpty(item.PAG_Language) ? System.Text.Json.JsonSerializer.Serialize(new LanguageList(item.PAG_ID)) : item.PAG_Language;
-                item.HasSubPage = pageType.PGT_HasSubPage;
+                item.HasSubPage = pageType?.PGT_HasSubPage;
                 if (isAutoCompleteSearch.GetValueOrDefault())
                 {
                     // The title suffix is for display only and changes the returned entity's

@@ -34,6 +34,7 @@ namespace Dashboard.Backend.Tests
             Environment.SetEnvironmentVariable("BaseConfig__UploadPath", Path.Combine(Root, "uploads"));
             Environment.SetEnvironmentVariable("GeneralSettings__formFilePath", Path.Combine(Root, "forms"));
             Environment.SetEnvironmentVariable("BaseConfig__MailTempPath", Path.Combine(Root, "mail"));
+            Environment.SetEnvironmentVariable("GeneralSettings__LocalizationFilePath", Path.Combine(AppContext.BaseDirectory, "Localization"));
 
             // The program's outside servers all point at the stand-in app.
             var standIn = StandIn.Services.GetRequiredService<StandInSettings>();
