@@ -758,7 +758,6 @@ namespace Dashboard.Backend.BLL.Repositories
                         // container instead of all root containers of the page.
                         var response2 = CreateRecursiveContainerPackage(newInput, userId, db, containerData.CON_ParentID, true);
                         response2 = response2.OrderBy(x => x).ToList();
-                        response2.Add(package.PACK_ID.ToString());
                         var all = string.Join(",", response2);
 
                         response = ServiceResult<object>.Ok("Onaya gönderildi, paket numaraları: " + all, Messages.Success);
@@ -1001,11 +1000,9 @@ namespace Dashboard.Backend.BLL.Repositories
                     }
                     if (container.SubContainers != null && container.SubContainers.Any())
                     {
-                        foreach (var subContainer in container.SubContainers)
-                        {
-                            var subPackages = CreateRecursiveContainerPackage(input, userId, db, subContainer.ParentID);
-                            all.AddRange(subPackages);
-                        }
+                        // One call packages all sub-containers of this container.
+                        var subPackages = CreateRecursiveContainerPackage(input, userId, db, container.Id);
+                        all.AddRange(subPackages);
                     }
                 }
             }
