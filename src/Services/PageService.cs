@@ -133,8 +133,7 @@ namespace Dashboard.Backend.BLL.Services
         
         /// <summary>
         /// Returns ancestors ordered root first, with the page itself last when includeSelf is
-        /// true. A parent id with no row adds null to the list and then fails on the next loop
-        /// test.
+        /// true. The walk ends at a parent id with no row (0 is stored as "no parent").
         /// </summary>
         public List<Page> GetAllParentPages(Page page, bool includeSelf = false)
         {
@@ -155,6 +154,8 @@ namespace Dashboard.Backend.BLL.Services
                         PAG_TypeID = t.PAG_TypeID
                     })
                     .FirstOrDefault();
+                if (page == null)
+                    break;
                 pg.Add(page);
             }
 

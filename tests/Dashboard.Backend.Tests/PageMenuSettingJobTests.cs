@@ -95,12 +95,15 @@ namespace Dashboard.Backend.Tests
             var typed = AddPage(pages, "typed-" + t, typeId: 6);
             AddPage(pages, "under-six-" + t, typed.PAG_ID);
             AddPage(pages, "coach-" + t, AddPage(pages, "egitmenler").PAG_ID);
+            // 0 is also stored as "no parent".
+            var underZero = AddPage(pages, "under-zero-" + t, AddPage(pages, "zero-" + t, 0).PAG_ID);
 
             Assert.Equal(en.PAG_ID, pages.GetPageWithUrl("en").PAG_ID);
             Assert.Equal(post.PAG_ID, pages.GetPageWithUrl("post-" + t).PAG_ID);
             Assert.Null(pages.GetPageWithUrl($"passive-{t}/under-passive-{t}"));
             Assert.Null(pages.GetPageWithUrl($"typed-{t}/under-six-{t}"));
             Assert.Null(pages.GetPageWithUrl("egitmenler/coach-" + t));
+            Assert.Equal(underZero.PAG_ID, pages.GetPageWithUrl($"zero-{t}/under-zero-{t}").PAG_ID);
         }
 
         [Fact]
