@@ -112,7 +112,7 @@ namespace Dashboard.Backend.BLL.Services
             if (page != null)
             {
                 retVal = page.PAG_Slug;
-                while (page.PAG_ParentID.HasValue)
+                while (page != null && page.PAG_ParentID.HasValue)
                 {
                     page = _pageRepository.Table(t => t.PAG_ID == page.PAG_ParentID.Value).Include(t => t.PageSubList).FirstOrDefault();
                     if (page != null)
@@ -133,8 +133,7 @@ namespace Dashboard.Backend.BLL.Services
         
         /// <summary>
         /// Returns ancestors ordered root first, with the page itself last when includeSelf is
-        /// true. A parent id with no row adds null to the list and then fails on the next loop
-        /// test.
+        /// true. The walk ends at a parent id with no row (0 is stored as "no parent").
         /// </summary>
         public List<Page> GetAllParentPages(Page page, bool includeSelf = false)
         {
@@ -155,6 +154,8 @@ namespace Dashboard.Backend.BLL.Services
                         PAG_TypeID = t.PAG_TypeID
                     })
                     .FirstOrDefault();
+                if (page == null)
+                    break;
                 pg.Add(page);
             }
 
@@ -253,7 +254,7 @@ namespace Dashboard.Backend.BLL.Services
 
         /// <summary>
         /// Enriches every page with its type, full slug, components and language list. fullslug is
-        /// not read here. A page whose type id matches no PageType throws on pageType access.
+        /// not read here. A page whose type id matches no PageType gets no components.
         /// </summary>
         public ServiceResult<List<Page>> GetList(bool? isAutoCompleteSearch = false, bool? fullslug = false, bool withlang = false)
         {
@@ -264,12 +265,12 @@ namespace Dashboard.Backend.BLL.Services
                 var pageType = pageTypes.FirstOrDefault(x => x.PGT_ID == item.PAG_TypeID);
                 item.PageType = pageType;
                 item.Preview = GetFullSlug(item);
-                if (pageType.PGT_Components != null)
+                if (pageType?.PGT_Components != null)
                     item.PageComponents = pageType.PGT_Components.Split(',');
                 // An empty language value is replaced with a serialized LanguageList for the page
                 // id.
                 item.PAG_Language = string.IsNullOrEmpty(item.PAG_Language) ? System.Text.Json.JsonSerializer.Serialize(new LanguageList(item.PAG_ID)) : item.PAG_Language;
-                item.HasSubPage = pageType.PGT_HasSubPage;
+                item.HasSubPage = pageType?.PGT_HasSubPage;
                 if (isAutoCompleteSearch.GetValueOrDefault())
                 {
                     // The title suffix is for display only and changes the returned entity's
