@@ -3,19 +3,10 @@ using Newtonsoft.Json;
 namespace Dashboard.Backend.DAL.DTO
 {
     /// <summary>
-    /// The JSON held in COM_Properties.
+    /// The JSON held in COM_Properties, read from its text.
     /// </summary>
-    public class PropertyModel
+    public class PropertyModel : PropertiesDto
     {
-        public string description { get; set; }
-        public string image { get; set; }
-        public bool required { get; set; }
-        public string maxlength { get; set; }
-        public string filetypes { get; set; }
-        public string items { get; set; }
-        public string imageSize { get; set; }
-        public string pagetype { get; set; }
-
         public PropertyModel() { }
 
         /// <summary>
