@@ -26,7 +26,10 @@ namespace Dashboard.Backend.API
                 .ForMember(d => d.Order, o => o.MapFrom(s => s.COM_Order))
                 .ForMember(d => d.ShowInList, o => o.MapFrom(s => s.COM_ShowInList))
                 .ForMember(d => d.CreateDate, o => o.MapFrom(s => s.COM_CreateDate))
-                .ForMember(d => d.Properties, o => o.MapFrom(s => s.properties))
+                // properties is filled by ComponentService.GetList only; otherwise it is read from COM_Properties.
+                .ForMember(d => d.Properties, o => o.MapFrom(s => s.properties ?? (string.IsNullOrEmpty(s.COM_Properties) ? null : new PropertyModel(s.COM_Properties))))
+                .ForMember(d => d.TypeName, o => o.MapFrom(s => s.TypeName))
+                .ForMember(d => d.UseCount, o => o.MapFrom(s => s.usecount))
                 .ForMember(d => d.SubComponents, o => o.MapFrom(s => s.SubComponents));
 
             CreateMap<ComponentDto, Component>()

@@ -6,7 +6,8 @@ namespace Dashboard.Backend.API
 {
     /// <summary>
     /// What the code looks up by fixed id or name and cannot create itself: role 1 SystemAdmin,
-    /// role 2 admin and one admin user holding role 2. Runs once, on an empty role table.
+    /// role 2 admin, one admin user holding role 2 and the root folders 1-3 that
+    /// FileManager.SoftUpload files pages, menus and components under. Runs once, on an empty role table.
     /// </summary>
     public static class Seed
     {
@@ -33,6 +34,10 @@ namespace Dashboard.Backend.API
                 USR_UsePublish = true
             });
             new GenericRepository<UserOperationClaim, DashboardContext>().Add(new UserOperationClaim { UOC_UserID = admin.USR_ID, UOC_OperationClaimID = 2, UOC_Status = 1 });
+            var folders = new GenericRepository<FileType, DashboardContext>();
+            folders.Add(new FileType { FLT_ID = 1, FLT_Name = "Sayfa Dosyaları" });
+            folders.Add(new FileType { FLT_ID = 2, FLT_Name = "Menu Dosyaları" });
+            folders.Add(new FileType { FLT_ID = 3, FLT_Name = "Bileşen Dosyaları" });
         }
     }
 }

@@ -15,6 +15,8 @@ namespace Dashboard.Backend.DAL.DTO
         public bool? ShowInList { get; set; }
         public DateTime CreateDate { get; set; }
         public PropertiesDto Properties { get; set; }
+        public string TypeName { get; set; }
+        public int UseCount { get; set; }
         public List<ComponentDto> SubComponents { get; set; }
     }
 }

@@ -194,6 +194,7 @@ namespace Dashboard.Backend.Tests
             Assert.Equal(1, pcoms[top.PCOM_ID]);
             var log = Assert.Single(LayoutData.Audit("COM_COMPONENT", "EDIT", a.COM_ID));
             Assert.Contains("\"Slug\": \"a\"", log.LOG_OldValue);
+            Assert.Contains("d-a2", log.LOG_NewValue);
 
             edit.Slug = "b";
             Assert.Equal("Slug baska bir sayfada kullaniliyor", manager.Edit(new ComponentViewModel { ComponentDto = edit }, 2, request).message);
@@ -226,7 +227,7 @@ namespace Dashboard.Backend.Tests
         {
             using var scope = _app.Scope();
             var manager = _app.Get<IComponentManager>(scope);
-            var root = LayoutData.Com(scope, LayoutData.U("gallery"));
+            var root = LayoutData.Com(scope, LayoutData.U("gallery"), properties: "{\"description\":\"album\"}");
             var child = LayoutData.Com(scope, "photo", parentId: root.COM_ID);
             var grandchild = LayoutData.Com(scope, "caption", parentId: child.COM_ID);
             var keep = LayoutData.Com(scope, LayoutData.U("keep"));
@@ -243,7 +244,7 @@ namespace Dashboard.Backend.Tests
             Assert.Empty(LayoutData.Rows(db => db.COM_COMPONENT.Where(c => ids.Contains(c.COM_ID))));
             Assert.Empty(LayoutData.Rows(db => db.PCOM_PAGE_COMPONENT.Where(x => ids.Contains(x.PCOM_ComponentID))));
             Assert.Equal(2, LayoutData.Rows(db => db.PCOM_PAGE_COMPONENT.Where(x => x.PCOM_ComponentID == keep.COM_ID)).Count);
-            Assert.Single(LayoutData.Audit("COM_COMPONENT", "DELETE", root.COM_ID));
+            Assert.Contains("album", Assert.Single(LayoutData.Audit("COM_COMPONENT", "DELETE", root.COM_ID)).LOG_NewValue);
 
             var unknown = await manager.DeleteAsync(int.MaxValue, 2, AppFixture.Request());
             Assert.Equal((false, "Component bulunamadı"), (unknown.success, unknown.message));
@@ -274,7 +275,8 @@ namespace Dashboard.Backend.Tests
             var all = manager.GetAll(root.COM_ID, true);
             Assert.Equal(new[] { "a-col", "b-col" }, all.data.Select(x => x.Slug));
             Assert.All(all.data, x => Assert.Equal(typeId, x.TypeId));
-            Assert.Contains(manager.GetAll(0, false).data, x => x.Id == root.COM_ID && x.Properties.maxlength == "40");
+            var typeName = LayoutData.Rows(db => db.CMT_COMPONENT_TYPE.Where(t => t.CMT_ID == typeId)).Single().CMT_Name;
+            Assert.Contains(manager.GetAll(0, false).data, x => x.Id == root.COM_ID && x.Properties.maxlength == "40" && x.TypeName == typeName && x.UseCount == 2);
             Assert.False(manager.GetAll(int.MaxValue, false).success);
 
             var byId = manager.GetById(root.COM_ID);
@@ -282,7 +284,7 @@ namespace Dashboard.Backend.Tests
             Assert.Equal("Component bulunamadı", manager.GetById(int.MaxValue).message);
 
             var export = manager.ExportWithChildren(root.COM_ID).data;
-            Assert.Equal((0, (int?)null), (export.Id, export.ParentId));
+            Assert.Equal((0, (int?)null, "foot"), (export.Id, export.ParentId, export.Properties.description));
             Assert.Equal(new[] { "a-col", "b-col" }, export.SubComponents.Select(x => x.Slug));
             Assert.Equal("cell", Assert.Single(export.SubComponents[0].SubComponents).Slug);
             Assert.All(export.SubComponents, x => Assert.Equal((0, (int?)null), (x.Id, x.ParentId)));

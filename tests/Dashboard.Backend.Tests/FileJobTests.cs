@@ -133,6 +133,10 @@ namespace Dashboard.Backend.Tests
                 (page, menu, component) = (p.PAG_ID, m.MNU_ID, c.COM_ID);
             }
 
+            // The start seeds the three roots, so folders made before the first SoftUpload take none of their ids.
+            using (var db = new DashboardContext())
+                Assert.Equal(new[] { "Sayfa Dosyaları", "Menu Dosyaları", "Bileşen Dosyaları" }, db.FLT_FILETYPE.Where(f => f.FLT_ID <= 3 && f.FLT_ParentID == null).OrderBy(f => f.FLT_ID).Select(f => f.FLT_Name));
+
             using var scope = _app.Scope();
             var files = _app.Get<IFileManager>(scope);
             async Task<BLL.DTO.Response.GenericResponse<object>> Soft(string type, int id, string name)
@@ -152,8 +156,6 @@ namespace Dashboard.Backend.Tests
                 Assert.Equal("Bu isimde bir dosya bu klasörde zaten mevcut.", (await Soft(type, id, $"j32-{type}-a.png")).message);
             }
 
-            using (var db = new DashboardContext())
-                Assert.Equal(new[] { 1, 2, 3 }, db.FLT_FILETYPE.Where(f => f.FLT_ID <= 3).Select(f => f.FLT_ID).OrderBy(i => i).ToArray());
             var unknownPage = await Soft("page", 987654, "j32-none.png");
             Assert.False(unknownPage.success);
             Assert.Equal("Sayfa Bulunamadı", unknownPage.message);

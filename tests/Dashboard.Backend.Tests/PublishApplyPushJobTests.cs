@@ -59,7 +59,7 @@ namespace Dashboard.Backend.Tests
             using (var db = new DashboardContext())
                 (typeId, comId, conId) = (db.PGT_PAGE_TYPE.Max(x => x.PGT_ID) + 1, db.COM_COMPONENT.Max(x => x.COM_ID) + 1, db.CON_CONTAINER.Max(x => x.CON_ID) + 1);
 
-            var page = new PPage.PageModel(s.Page, s.Type) { title = "It''s applied" };
+            var page = new PPage.PageModel(s.Page, s.Type) { title = "It''s applied", link = "/applied-link" };
             var menu = new PMenu.MenuModel(s.SubMenu, new List<Menu>()) { title = "Applied menu" };
             var file = new PFile.FileModel { id = s.File.FL_ID, name = "Applied file", link = s.File.FL_Link, date = "2024-05-06 07:08:09", status = 1, typeChain = new() { new() { id = s.Folder.FLT_ID } } };
             s.Child.PComponent = s.FileComponent;
@@ -88,7 +88,7 @@ namespace Dashboard.Backend.Tests
 
             using (var db = new DashboardContext())
             {
-                Assert.Equal("It's applied", db.PAG_PAGE.Single(x => x.PAG_ID == s.Page.PAG_ID).PAG_Title);
+                Assert.Equal(("It's applied", "/applied-link"), (db.PAG_PAGE.Single(x => x.PAG_ID == s.Page.PAG_ID).PAG_Title, db.PAG_PAGE.Single(x => x.PAG_ID == s.Page.PAG_ID).PAG_Link));
                 var menuRow = db.MNU_MENU.Single(x => x.MNU_ID == menu.id);
                 Assert.Equal(("Applied menu", s.Menu.MNU_ID, $"uploads/pub-{t}/menu.png", "_self"), (menuRow.MNU_Title, menuRow.MNU_ParentID.Value, menuRow.MNU_Image, menuRow.MNU_Target));
                 var fileRow = db.FL_FILE.Single(x => x.FL_ID == file.id);

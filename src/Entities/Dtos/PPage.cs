@@ -251,7 +251,7 @@ namespace Entities.Dtos
                         [PAG_Metatag] = {Escaped(model.metaTag)},
                         [PAG_Metadescription] = {Escaped(model.metaDescription)},
                         [PAG_Metatitle] = {Escaped(model.metaTitle)},
-                        [PAG_Link] = {(string.IsNullOrEmpty(model.link) ? null : model.link + " ")},
+                        [PAG_Link] = {SqlScript.TextOrNull(model.link)},
                         [PAG_Order] = {model.order},
                         [PAG_Language] = {SqlScript.TextOrNull(languagesSerialized)},
                         [PAG_Version] = {model.version},
