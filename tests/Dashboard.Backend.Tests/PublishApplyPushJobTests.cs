@@ -103,6 +103,21 @@ namespace Dashboard.Backend.Tests
             foreach (var name in new[] { "menu.png", "doc.pdf", "pcom.png" })
                 Assert.Equal(name + t, System.IO.File.ReadAllText(Local(config, $"uploads/pub-{t}/{name}")));
 
+            // A received model turns back into its row as the script does: the date read as a package date
+            // whatever the process culture, a setting's doubled quotes back to single.
+            var culture = System.Globalization.CultureInfo.CurrentCulture;
+            System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("en-US");
+            try
+            {
+                file.date = "05.03.2024 10:00:00";
+                Assert.Equal(new DateTime(2024, 3, 5, 10, 0, 0), file.NewFL_FILEFromFileModel(file).FL_Date);
+                Assert.Equal(new DateTime(2024, 3, 5, 10, 0, 0), file.FileModelToFL_FILE(new DAL.Entity.File(), file).FL_Date);
+            }
+            finally { System.Globalization.CultureInfo.CurrentCulture = culture; }
+            var quoted = new PSetting.SettingModel(new Setting { SET_Name = "it's", SET_Value = "O'Brien" });
+            Assert.Equal(("it's", "O'Brien"), (quoted.SettingModelToSET_SETTING(new Setting(), quoted).SET_Name, quoted.SettingModelToSET_SETTING(new Setting(), quoted).SET_Value));
+            Assert.Equal("O'Brien", quoted.NewSET_SETTINGFromSettingModel(quoted).SET_Value);
+
             // All or nothing: the second statement repeats a menu id, so the page keeps its title.
             page.title = "Never";
             var failed = publish.Command(new SqlScript().Add(PPage.PageModel.UpdatePageQuery(page)).Add(PMenu.MenuModel.InsertScriptFromMenuModel(menu, config, proxy, servers)));

@@ -83,10 +83,11 @@ namespace Entities.Dtos
                 file.FL_Slug = model.slug;
                 file.FL_Link = model.link;
 
-                // DateTime.Parse uses the current culture and throws on text it cannot read.
+                // Read as ParsePackageDate reads it; what that can't read goes to DateTime.Parse,
+                // which uses the current culture and throws on text it cannot read.
                 if (!string.IsNullOrEmpty(model.date))
                 {
-                    file.FL_Date = DateTime.Parse(model.date);
+                    file.FL_Date = ParsePackageDate(model.date) ?? DateTime.Parse(model.date);
                 }
 
                 file.FL_Status = model.status;
@@ -106,7 +107,7 @@ namespace Entities.Dtos
 
                 if (!string.IsNullOrEmpty(model.date))
                 {
-                    file.FL_Date = DateTime.Parse(model.date);
+                    file.FL_Date = ParsePackageDate(model.date) ?? DateTime.Parse(model.date);
                 }
 
                 file.FL_Status = model.status;

@@ -105,8 +105,8 @@ namespace Entities.Dtos
 
             /// <summary>
             /// Overwrites every mapped field of the given entity, including its id. An empty date
-            /// keeps the entity's current FL_Date. DateTime.Parse reads with the current culture,
-            /// unlike ParsePackageDate.
+            /// keeps the entity's current FL_Date. The date is read as ParsePackageDate reads it;
+            /// only what that can't read goes to DateTime.Parse in the current culture.
             /// </summary>
             public File FileModelToFL_FILE(File file, FileModel model)
             {
@@ -116,7 +116,7 @@ namespace Entities.Dtos
                 file.FL_Link = model.link;
                 if (!string.IsNullOrEmpty(model.date))
                 {
-                    file.FL_Date = DateTime.Parse(model.date);
+                    file.FL_Date = ParsePackageDate(model.date) ?? DateTime.Parse(model.date);
                 }
                 file.FL_Status = model.status;
                 file.FL_TypeID = model.typeChain.Last().id;
@@ -137,7 +137,7 @@ namespace Entities.Dtos
                 // An empty date leaves FL_Date at its default value.
                 if (!string.IsNullOrEmpty(model.date))
                 {
-                    file.FL_Date = DateTime.Parse(model.date);
+                    file.FL_Date = ParsePackageDate(model.date) ?? DateTime.Parse(model.date);
                 }
 
                 file.FL_Status = model.status;

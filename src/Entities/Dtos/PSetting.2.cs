@@ -55,8 +55,8 @@ namespace Entities.Dtos
                 set.SET_ID = model.id;
                 set.SET_Type = model.type;
                 set.SET_Status = model.status;
-                set.SET_Name = model.name;
-                set.SET_Value = model.value;
+                set.SET_Name = model.name?.Replace("''", "'");
+                set.SET_Value = model.value?.Replace("''", "'");
 
                 return set;
             }
@@ -68,8 +68,8 @@ namespace Entities.Dtos
                     SET_ID = model.id,
                     SET_Type = model.type,
                     SET_Status = model.status,
-                    SET_Name = model.name,
-                    SET_Value = model.value
+                    SET_Name = model.name?.Replace("''", "'"),
+                    SET_Value = model.value?.Replace("''", "'")
                 };
             }
 

@@ -55,8 +55,8 @@ public class PSetting
 			set.SET_ID = model.id;
 			set.SET_Type = model.type;
 			set.SET_Status = model.status;
-			set.SET_Name = model.name;
-			set.SET_Value = model.value;
+			set.SET_Name = SqlScript.Unescape(model.name);
+			set.SET_Value = SqlScript.Unescape(model.value);
             if (model.parentId.HasValue)
             {
                 set.SET_ParentID = model.parentId.Value;
@@ -71,8 +71,8 @@ public class PSetting
 				SET_ID = model.id,
 				SET_Type = model.type,
 				SET_Status = model.status,
-				SET_Name = model.name,
-                SET_Value = model.value,
+				SET_Name = SqlScript.Unescape(model.name),
+                SET_Value = SqlScript.Unescape(model.value),
                 SET_ParentID = model.parentId.GetValueOrDefault()
 			};
         /// <summary>
