@@ -74,8 +74,20 @@ public class ApiKeyManager : IApiKeyManager
         }
 
         res.success = true;
-        // Unlike the list, this returns the whole entity, key hash included.
-        res.data = getResponse.Data;
+        // Like the list, this returns the list item, leaving the key hash out.
+        var k = getResponse.Data;
+        res.data = new DTO.ApiKey.ApiKeyListItemDto
+        {
+            Id = k.API_ID,
+            OwnerUserId = k.API_OwnerUserId,
+            CreatedByUserId = k.API_CreatedByUserId,
+            Name = k.API_Name,
+            Prefix = k.API_Prefix,
+            Status = k.API_Status,
+            ExpiresAt = k.API_ExpiresAt,
+            LastUsedAt = k.API_LastUsedAt,
+            CreatedAt = k.API_CreatedAt
+        };
 
         return res;
     }
@@ -92,7 +104,19 @@ public class ApiKeyManager : IApiKeyManager
         }
 
         res.success = true;
-        res.data = getResponse.Data;
+        res.data = getResponse.Data.Select(k => new
+        DTO.ApiKey.ApiKeyListItemDto
+        {
+            Id = k.API_ID,
+            OwnerUserId = k.API_OwnerUserId,
+            CreatedByUserId = k.API_CreatedByUserId,
+            Name = k.API_Name,
+            Prefix = k.API_Prefix,
+            Status = k.API_Status,
+            ExpiresAt = k.API_ExpiresAt,
+            LastUsedAt = k.API_LastUsedAt,
+            CreatedAt = k.API_CreatedAt
+        }).ToList();
 
         return res;
     }

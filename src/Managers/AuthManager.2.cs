@@ -412,6 +412,10 @@ namespace Dashboard.Backend.BLL.Managers
 
             var email = jwt.Claims.First(claim => claim.Type == "email").Value;
             var user = _userService.GetByMail(email);
+            if (user == null)
+            {
+                return response;
+            }
             List<ClaimDto> claims = _userService.GetClaims(user).OrderBy(t => t.OC_ID).Select(t => new ClaimDto
             {
                 Id = t.OC_ID,

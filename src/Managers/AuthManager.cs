@@ -557,6 +557,11 @@ namespace Dashboard.Backend.BLL.Managers
             }
 
             var user = _userService.GetByMail(emailClaim);
+            // A valid token whose e-mail no longer matches a user (deleted or renamed) fails here.
+            if (user == null)
+            {
+                return result;
+            }
 
             // Kullanıcının rollerini alıp ClaimDto'ya dönüştürelim
             var userClaims = _userService.GetClaims(user)

@@ -57,7 +57,7 @@ namespace Dashboard.Backend.BLL.Managers
                     handler.Proxy = proxy;
                 }
 
-                var httpClient = new HttpClient(handler);
+                using var httpClient = new HttpClient(handler);
 
                 // Regular request
                 var result = httpClient

@@ -66,8 +66,9 @@ namespace Dashboard.Backend.BLL.Managers
                     httpClientHandler.Proxy = wp;
                 }
 
-                // Passing true hands ownership of the handler to this client.
-                var client = new HttpClient(httpClientHandler, true);
+                // Passing true hands ownership of the handler to this client, and disposing the
+                // client on every return disposes the handler too.
+                using var client = new HttpClient(httpClientHandler, true);
 
                 // Blank tokens and tokens over 4000 characters are turned away before any request,
                 // with success false and no data.

@@ -17,6 +17,7 @@ using System.IdentityModel.Tokens.Jwt;
 using System.Security.Claims;
 using Microsoft.Extensions.Configuration;
 using SixLabors.ImageSharp;
+using Newtonsoft.Json;
 
 namespace Dashboard.Backend.BLL.Managers;
 
@@ -70,11 +71,14 @@ public class FileManager : IFileManager
         {
             var basePaths = _configuration["BaseConfig:UploadPath"];
 
-            var localPath = Path.Combine(basePaths, file.Data.FL_TypeID.ToString() + "\\" + file.Data.FL_Slug);
-
-            if (System.IO.File.Exists(localPath))
+            foreach (var basePath in basePaths.Split(','))
             {
-                System.IO.File.Delete(localPath);
+                var localPath = Path.Combine(basePath.Replace("\\uploads", ""), file.Data.FL_Link);
+
+                if (System.IO.File.Exists(localPath))
+                {
+                    System.IO.File.Delete(localPath);
+                }
             }
 
             _logService.AddLog(userid.ToString(), "FL_FILE", "DELETE", file.Data.FL_ID, true, LogType.File,
@@ -359,6 +363,7 @@ public class FileManager : IFileManager
 
         if (file != null && file.Data != null)
         {
+            var oldFile = JsonConvert.DeserializeObject<File>(JsonConvert.SerializeObject(file.Data));
             file.Data.FL_Name = input.name;
 
             var update = _fileService.Update(file.Data);
@@ -366,7 +371,7 @@ public class FileManager : IFileManager
             if (update.Success)
             {
                 _logService.AddLog(userid.ToString(), "FL_FILE", "RENAME", file.Data.FL_ID, true, LogType.File,
-                    GenericHelper.GetIPAddress(httpRequest), file.Data, update.Data
+                    GenericHelper.GetIPAddress(httpRequest), oldFile, update.Data
                 );
 
                 res.success = true;
@@ -543,7 +548,7 @@ public class FileManager : IFileManager
             {
                 var menu = _menuService.GetById(vm.dataID.Value);
 
-                if (menu != null)
+                if (menu?.Data != null)
                 {
                     var fileType = new FileType()
                     {
@@ -653,7 +658,7 @@ public class FileManager : IFileManager
             {
                 var com = _componentService.GetById(vm.dataID.Value);
 
-                if (com != null)
+                if (com?.Data != null)
                 {
                     var fileType = new FileType()
                     {

@@ -17,6 +17,7 @@ using Dashboard.Backend.BLL.Interfaces.Services;
 using SixLabors.ImageSharp;
 using Dashboard.Backend.BLL.DTO.Dashboard.ViewModel;
 using Dashboard.Backend.DAL.Enums;
+using Newtonsoft.Json;
 using File = Dashboard.Backend.DAL.Entity.File;
 
 using Dashboard.Backend.BLL.Caching.Interface;
@@ -68,13 +69,16 @@ namespace Dashboard.Backend.BLL.Managers
                 if (deleteResult.Success)
                 {
                     string filePath;
-                    // The disk path is built from the folder id and the stored slug under the
-                    // UploadPath setting. The file is removed only when the combine succeeds and
-                    // the file exists, so a path that cannot be combined is skipped without an
-                    // error.
-                    if (SafePathHelper.TryCombine(_configuration["BaseConfig:UploadPath"], fileResult.Data.FL_TypeID + "/" + fileResult.Data.FL_Slug, out filePath) && System.IO.File.Exists(filePath))
+                    // The disk path is built from the stored FL_Link under each UploadPath root,
+                    // as List reads it, since every upload writes the file to every root. The file
+                    // is removed only when the combine succeeds and the file exists, so a path that
+                    // cannot be combined is skipped without an error.
+                    foreach (var root in _configuration["BaseConfig:UploadPath"].Split(','))
                     {
-                        System.IO.File.Delete(filePath);
+                        if (SafePathHelper.TryCombine(root.Replace(Path.DirectorySeparatorChar + "uploads", ""), fileResult.Data.FL_Link, out filePath) && System.IO.File.Exists(filePath))
+                        {
+                            System.IO.File.Delete(filePath);
+                        }
                     }
                     // The removed entity is passed as the "before" value with no "after" value, so
                     // the log keeps what was deleted.
@@ -364,11 +368,13 @@ namespace Dashboard.Backend.BLL.Managers
             ServiceResult<DAL.Entity.File> fileResult = _fileService.GetById(input.id);
             if (fileResult != null && fileResult.Data != null)
             {
+                // A copy taken before the name is changed, so the log keeps the old name.
+                var oldFile = JsonConvert.DeserializeObject<File>(JsonConvert.SerializeObject(fileResult.Data));
                 fileResult.Data.FL_Name = input.name;
                 ServiceResult<DAL.Entity.File> updateFile = _fileService.Update(fileResult.Data);
                 if (updateFile.Success)
                 {
-                    _logService.AddLog(userid.ToString(), "FL_FILE", "RENAME", fileResult.Data.FL_ID, true, Enums.LogType.File, GenericHelper.GetIPAddress(httpRequest), fileResult.Data, updateFile.Data);
+                    _logService.AddLog(userid.ToString(), "FL_FILE", "RENAME", fileResult.Data.FL_ID, true, Enums.LogType.File, GenericHelper.GetIPAddress(httpRequest), oldFile, updateFile.Data);
                     result.success = true;
                     result.message = "Dosya ismi güncellendi";
                 }

@@ -59,7 +59,7 @@ namespace Dashboard.Backend.BLL.Managers
                 var fileDatas = new List<FormData>();
 
                 // Maksimum dosya sayısı (ör. 5'e kadar dosya izni)
-                if (files.Count > 5)
+                if (files.Count > 5 || files.Any(f => SafePathHelper.IsBlockedServerFile(f.FileName)))
                 {
                     res.success = false;
                     res.message = "FileUploadError.";

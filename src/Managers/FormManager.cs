@@ -69,9 +69,10 @@ namespace Dashboard.Backend.BLL.Managers
                 List<FormData> FormDatas = new List<FormData>();
                 List<FormData> fileDatas = new List<FormData>();
 
-                // More than five files is rejected before anything is written, so the next check
-                // only needs a nonzero count.
-                if (files.Count > 5)
+                // More than five files, or a file the server would run (SafePathHelper's blocked
+                // extensions), is rejected before anything is written, so the next check only needs
+                // a nonzero count.
+                if (files.Count > 5 || files.Any(f => SafePathHelper.IsBlockedServerFile(f.FileName)))
                 {
                     res.success = false;
                     res.message = "FileUploadError.";

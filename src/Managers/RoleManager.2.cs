@@ -37,6 +37,17 @@ namespace Dashboard.Backend.BLL.Managers
                 return result;
             }
 
+            if (req.permissions != null &&
+                req.permissions.Any())
+            {
+                var systemPermissions = GenericHelper.GetUserPermissions().ToList();
+                if (req.permissions.Any(p => systemPermissions.Any(t => t.Id == p) == false))
+                {
+                    result.message = "Tanımsız permission gönderildi";
+                    return result;
+                }
+            }
+
             var roleData = new OperationClaim()
             {
                 OC_Name = req.name,
@@ -65,13 +76,6 @@ namespace Dashboard.Backend.BLL.Managers
             if (req.permissions != null &&
                 req.permissions.Any())
             {
-                var systemPermissions = GenericHelper.GetUserPermissions().ToList();
-                if (req.permissions.Any(p => systemPermissions.Any(t => t.Id == p) == false))
-                {
-                    result.message = "Tanımsız permission gönderildi";
-                    return result;
-                }
-
                 var addPermissionResult = _rolePermissionService.AddRolePermissions(addRoleResult.Data.OC_ID, req.permissions);
                 if (!addPermissionResult.Success)
                 {
@@ -180,6 +184,17 @@ namespace Dashboard.Backend.BLL.Managers
                 return result;
             }
 
+            if (req.permissions != null &&
+                req.permissions.Any())
+            {
+                var systemPermissions = GenericHelper.GetUserPermissions().ToList();
+                if (req.permissions.Any(p => systemPermissions.Any(t => t.Id == p) == false))
+                {
+                    result.message = "Tanımsız permission gönderildi";
+                    return result;
+                }
+            }
+
             var roleLogOld = JsonConvert.DeserializeObject<OperationClaim>(JsonConvert.SerializeObject(findRoleResult.Data));
 
             // Role Güncelleniyor
@@ -222,13 +237,6 @@ namespace Dashboard.Backend.BLL.Managers
             if (req.permissions != null &&
                 req.permissions.Any())
             {
-                var systemPermissions = GenericHelper.GetUserPermissions().ToList();
-                if (req.permissions.Any(p => systemPermissions.Any(t => t.Id == p) == false))
-                {
-                    result.message = "Tanımsız permission gönderildi";
-                    return result;
-                }
-
                 var addPermissionResult = _rolePermissionService.AddRolePermissions(findRoleResult.Data.OC_ID, req.permissions);
                 if (!addPermissionResult.Success)
                 {
@@ -318,6 +326,7 @@ namespace Dashboard.Backend.BLL.Managers
                     id = t.OC_ID,
                     status = t.OC_Status
                 }).Where(t => t.name != "SystemAdmin").ToList();
+                result.success = true;
                 return result;
             }
 

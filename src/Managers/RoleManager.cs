@@ -44,6 +44,19 @@ namespace Dashboard.Backend.BLL.Managers
                 return response;
             }
 
+            // Permissions are checked before the role is stored, so an undefined id adds
+            // nothing.
+            if (req.permissions != null && req.permissions.Any())
+            {
+                var systemPermissions = GenericHelper.GetUserPermissions().ToList();
+                // A single id missing from the system list rejects the whole request.
+                if (req.permissions.Any(p => !systemPermissions.Any(t => t.Id == p)))
+                {
+                    response.message = "Tanımsız permission gönderildi";
+                    return response;
+                }
+            }
+
             OperationClaim operationClaim = new OperationClaim
             {
                 OC_Name = req.name,
@@ -78,18 +91,8 @@ namespace Dashboard.Backend.BLL.Managers
                 // ignored
             }
 
-            // The role is already stored and logged here, so rejecting an undefined permission
-            // returns without success but does not remove the role.
             if (req.permissions != null && req.permissions.Any())
             {
-                var systemPermissions = GenericHelper.GetUserPermissions().ToList();
-                // A single id missing from the system list rejects the whole request.
-                if (req.permissions.Any(p => !systemPermissions.Any(t => t.Id == p)))
-                {
-                    response.message = "Tanımsız permission gönderildi";
-                    return response;
-                }
-
                 var permissionResult = _rolePermissionService.AddRolePermissions(result.Data.OC_ID, req.permissions);
                 if (!permissionResult.Success)
                 {

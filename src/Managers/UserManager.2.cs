@@ -426,9 +426,9 @@ namespace Dashboard.Backend.BLL.Managers
                         userDetail.Access = JsonConvert.DeserializeObject<List<int>>(user.SiteAccess);
                     }
 
-                    // When Pages is present, it is read as a JSON array and replaces the
-                    // comma-split result.
-                    if (!string.IsNullOrWhiteSpace(user.Pages))
+                    // When Pages is a JSON array, it is read as one and replaces the comma-split
+                    // result.
+                    if (!string.IsNullOrWhiteSpace(user.Pages) && user.Pages.TrimStart().StartsWith("["))
                     {
                         userDetail.Pages = JsonConvert.DeserializeObject<List<int>>(user.Pages);
                     }
@@ -443,9 +443,10 @@ namespace Dashboard.Backend.BLL.Managers
             return response;
         }
 
-        public GenericResponse<string> RefreshToken(string refreshToken)
+        public GenericResponse<string> RefreshToken(string refreshToken, out string newRefreshToken)
         {
             var response = new GenericResponse<string>();
+            newRefreshToken = null;
 
             // Lookup is by hash, so the incoming token must be hashed with the same
             // GenericHelper.Hash used when the token was stored, or no user will ever match.
@@ -474,8 +475,8 @@ namespace Dashboard.Backend.BLL.Managers
 
             // The new refresh token is 64 random bytes in Base64, and only its hash is stored, so
             // a leaked database row cannot be replayed as a token.
-            var raw = Convert.ToBase64String(RandomNumberGenerator.GetBytes(64));
-            var newHash = GenericHelper.Hash(raw);
+            newRefreshToken = Convert.ToBase64String(RandomNumberGenerator.GetBytes(64));
+            var newHash = GenericHelper.Hash(newRefreshToken);
 
             // Overwriting the stored hash rotates the token, so the token just presented stops
             // matching on its next use.

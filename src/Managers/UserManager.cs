@@ -462,7 +462,7 @@ namespace Dashboard.Backend.BLL.Managers
 
                 if (findedUser != null)
                 {
-                    // Null page text yields an empty list. When the text is non-blank, the JSON
+                    // Null page text yields an empty list. When the text is a JSON array, the JSON
                     // read below replaces this list.
                     var pagesStrings = userDto.Pages?.Split(',').ToList();
 
@@ -488,7 +488,7 @@ namespace Dashboard.Backend.BLL.Managers
                         outputuserDto.Access = JsonConvert.DeserializeObject<List<int>>(userDto.SiteAccess);
                     }
 
-                    if (!string.IsNullOrWhiteSpace(userDto.Pages))
+                    if (!string.IsNullOrWhiteSpace(userDto.Pages) && userDto.Pages.TrimStart().StartsWith("["))
                     {
                         outputuserDto.Pages = JsonConvert.DeserializeObject<List<int>>(userDto.Pages);
                     }

@@ -290,6 +290,8 @@ namespace Dashboard.Backend.Tests
             Assert.False((await auth.GetUserIdFromTokenAsync(AppFixture.Request(token + "x"))).success);
             Assert.Empty((await auth.GetUserPermissionsFromTokenAsync(AppFixture.Request())).data);
             Assert.Null((await auth.MeAsync("not-a-token", AppFixture.Request())).data);
+            Make.Set<User>(u => u.USR_ID == user.USR_ID, u => u.USR_Status = -2);
+            Assert.False((await auth.MeAsync(token, AppFixture.Request())).success);
             Assert.False((await _app.Get<IUserFromJwtTokenService>(scope).GetUserByIdFromTokenAsync(AppFixture.Request())).status);
         }
 

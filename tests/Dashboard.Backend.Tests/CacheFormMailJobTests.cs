@@ -97,6 +97,8 @@ namespace Dashboard.Backend.Tests
             var six = Enumerable.Range(1, 6).Select(i => FileJobTests.Upload($"f{i}.txt", new byte[] { 1 }, "text/plain")).ToList();
             var refused = await forms.AddContactFormAsync(request, six, "tr");
             Assert.Equal((false, "FileUploadError."), (refused.success, refused.message));
+            var script = await forms.AddContactFormAsync(request, new List<IFormFile> { FileJobTests.Upload("run.aspx", new byte[] { 1 }, "text/plain") }, "tr");
+            Assert.Equal((false, "FileUploadError."), (script.success, script.message));
             Assert.Equal(formCount, db.FRM_FORM.Count());
         }
 

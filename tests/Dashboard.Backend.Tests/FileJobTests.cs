@@ -220,6 +220,8 @@ namespace Dashboard.Backend.Tests
                 Assert.Equal("Dosya ismi güncellendi", files.Rename(User, new FileRenameInput { id = row.FL_ID, name = $"Renamed {i}" }, AppFixture.Request()).message);
 
             Assert.Equal(new[] { "Renamed 0", "Renamed 1" }, Rows().Select(f => f.FL_Name));
+            using (var db = new DashboardContext())
+                Assert.Contains(db.LOG_LOG.Where(l => l.LOG_UserID == User.ToString() && l.LOG_Type == 8).ToList(), l => (string)Newtonsoft.Json.Linq.JObject.Parse(l.LOG_OldValue)["FL_Name"] == "j34-a.txt" && l.LOG_NewValue.Contains("Renamed 0"));
             Assert.Equal(links, Rows().Select(f => f.FL_Link));
             Assert.Equal("Dosya bulunamadı", files.Rename(User, new FileRenameInput { id = 987654, name = "x" }, AppFixture.Request()).message);
         }
@@ -273,6 +275,15 @@ namespace Dashboard.Backend.Tests
             }
             var unknown = files.Delete(User, new FileDeleteInput { id = id }, AppFixture.Request());
             Assert.Equal((false, "Dosya bulunamadı"), (unknown.success, unknown.message));
+
+            // A file in a slug-path folder is not under its folder id on disk.
+            _app.Get<IFileTypeManager>(scope).CreateFolder(new FileTypeDto { Name = "J36 Slug", UseSlugPath = true }, User, AppFixture.Request());
+            int slugFolder;
+            using (var db = new DashboardContext()) slugFolder = db.FLT_FILETYPE.Single(f => f.FLT_Name == "J36 Slug").FLT_ID;
+            var slugged = await UploadInto(slugFolder, "j36-slug.txt", Text("s"), "text/plain");
+            using (var db = new DashboardContext()) id = db.FL_FILE.Single(f => f.FL_Link == slugged).FL_ID;
+            Assert.Equal("Dosya silindi", files.Delete(User, new FileDeleteInput { id = id }, AppFixture.Request()).message);
+            Assert.False(File.Exists(Path.Combine(_app.Root, slugged)));
         }
 
         [Fact]

@@ -54,6 +54,8 @@ namespace Dashboard.Backend.Tests
             Assert.Equal(new[] { 3, 4 }, detail.Pages);
             Assert.Equal(role, Assert.Single(detail.Claims).Id);
             Assert.Equal(user.USR_ID, redirected.id);
+            Make.Set<User>(u => u.USR_ID == other.USR_ID, u => u.USR_Pages = "5,6");
+            Assert.Equal(new[] { 5, 6 }, (await users.GetUserByIdAsync(other.USR_ID, admin)).data.Pages);
 
             Assert.Equal("Kullanıcı veritabanında bulunamadı", users.GetList(int.MaxValue).message);
             Assert.Equal("Kullanıcı veritabanında bulunamadı", (await users.GetUserByIdAsync(user.USR_ID, int.MaxValue)).message);
@@ -293,7 +295,7 @@ namespace Dashboard.Backend.Tests
         }
 
         [Fact]
-        public async Task J15_AddRoleAsync_refuses_an_unknown_permission_after_saving_the_role_without_permissions()
+        public async Task J15_AddRoleAsync_refuses_an_unknown_permission_and_stores_nothing()
         {
             var name = Make.Unique("unknown-permission-");
             using var scope = _app.Scope();
@@ -301,7 +303,7 @@ namespace Dashboard.Backend.Tests
             var result = await _app.Get<IRoleManager>(scope).AddRoleAsync(new AddRoleRequest { name = name, status = 1, permissions = new List<int> { 1, 99 } }, Make.AdminId(), AppFixture.Request());
 
             Assert.Equal((false, "Tanımsız permission gönderildi"), (result.success, result.message));
-            Assert.Empty(PermissionsOf(Make.Row<OperationClaim>(o => o.OC_Name == name).OC_ID));
+            Assert.Null(Make.Row<OperationClaim>(o => o.OC_Name == name));
         }
 
         [Fact]
@@ -413,13 +415,13 @@ namespace Dashboard.Backend.Tests
             Assert.Equal(owner.USR_ID, Make.Row<ApiKey>(k => k.API_ID == theirs.API_ID).API_OwnerUserId);
             var listed = (List<ApiKeyListItemDto>)(await manager.GetAllAsync()).data;
             Assert.Superset(new HashSet<int> { mine.API_ID, theirs.API_ID, second.API_ID }, listed.Select(k => k.Id).ToHashSet());
-            Assert.Equal(theirs.API_KeyHash, ((ApiKey)(await manager.GetByIdAsync(theirs.API_ID)).data).API_KeyHash);
+            Assert.Equal(theirs.API_Prefix, ((ApiKeyListItemDto)(await manager.GetByIdAsync(theirs.API_ID)).data).Prefix);
 
             var updated = await manager.UpdateAsync(new ApiKeyDto { Id = second.API_ID, Name = "revoked", Status = 0, Prefix = "ignored" }, admin, AppFixture.Request());
             Assert.True(updated.success, updated.message);
             var row = Make.Row<ApiKey>(k => k.API_ID == second.API_ID);
             Assert.Equal(("revoked", 0, second.API_Prefix), (row.API_Name, row.API_Status, row.API_Prefix));
-            Assert.Equal(new[] { theirs.API_ID }, ((List<ApiKey>)(await manager.GetByUserIdAsync(owner.USR_ID)).data).Select(k => k.API_ID));
+            Assert.Equal(new[] { theirs.API_ID }, ((List<ApiKeyListItemDto>)(await manager.GetByUserIdAsync(owner.USR_ID)).data).Select(k => k.Id));
 
             var deleted = await manager.DeleteAsync(theirs.API_ID, admin, AppFixture.Request());
             Assert.Equal((true, (object)theirs.API_ID), (deleted.success, deleted.data));
