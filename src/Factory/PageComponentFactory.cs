@@ -193,6 +193,10 @@ namespace Dashboard.Backend.BLL.Factory
                         COM_TypeID = subcomProp.Data.COM_TypeID,
                     };
                     pcom.PComponent.ComponentType = _componentTypeService.GetComponentType(pcom.PComponent.COM_TypeID);
+                    // The row is built from the swapped component: its properties, kind, items, slug and name.
+                    comDetail = pcom.PComponent;
+                    type2 = ToKind(comDetail.ComponentType?.CMT_Slug);
+                    props = new PropertyModel(comDetail.COM_Properties);
                 }
             }
 

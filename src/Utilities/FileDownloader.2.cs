@@ -141,7 +141,12 @@ namespace Dashboard.Backend.BLL.Utilities
                     {  
                         // The request uses the name after prefix stripping but before "uploads" is
                         // removed, so the remote path keeps its original segments.
-                        HttpResponseMessage _filePathResponse = await httpClient.GetAsync($"{prevUIServer}{filename}");
+                        // The request stays on the previous server: a name that would change the
+                        // scheme, host or port of the joined URL is refused.
+                        var _fileUri = new Uri($"{prevUIServer}{filename}");
+                        if (Uri.Compare(_fileUri, new Uri(prevUIServer), UriComponents.SchemeAndServer, UriFormat.SafeUnescaped, StringComparison.OrdinalIgnoreCase) != 0)
+                            throw new Exception($"Error downloading file: invalid file url {filename}");
+                        HttpResponseMessage _filePathResponse = await httpClient.GetAsync(_fileUri);
                         if (_filePathResponse.IsSuccessStatusCode)
                         {
                             // Stream olarak indir

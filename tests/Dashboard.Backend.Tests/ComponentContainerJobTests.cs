@@ -375,7 +375,7 @@ namespace Dashboard.Backend.Tests
             // ref_comp points at a library root with the same slug; the editor shows the library's child.
             var libSlug = LayoutData.U("lib");
             var library = LayoutData.Com(scope, libSlug, t["short_text"]);
-            LayoutData.Com(scope, "lib-item", t["short_text"], library.COM_ID);
+            LayoutData.Com(scope, "lib-item", t["short_text"], library.COM_ID, properties: "{\"maxlength\":\"40\"}");
             var reference = LayoutData.Com(scope, libSlug, t["ref_comp"], block.COM_ID, 7);
 
             var blockPcom = LayoutData.Place(scope, page.PAG_ID, inner.CON_ID, block);
@@ -411,7 +411,7 @@ namespace Dashboard.Backend.Tests
             Assert.Equal(("opt2", "uploads/a.jpg", "alt text"), (kids[2].value, kids[3].value, kids[3].valuetag));
             Assert.Equal(new[] { linked.PAG_ID.ToString() }, kids[4].item_list.Select(i => i.Id));
             Assert.Equal(new[] { "a:Alpha", "b:Beta" }, kids[5].item_list.Select(i => i.Id + ":" + i.Name));
-            Assert.Equal((refPcom.PCOM_ID, library.COM_ID, ComponentTypeKind.RefComp), (kids[6].id, kids[6].componentID, kids[6].type));
+            Assert.Equal((refPcom.PCOM_ID, library.COM_ID, ComponentTypeKind.ShortText, "lib-item", "40"), (kids[6].id, kids[6].componentID, kids[6].type, kids[6].slug, kids[6].properties.maxlength));
 
             // Passive rows come with showPassives; a page without containers gives an empty failure.
             Assert.Equal(8, ((PageComponentModel)manager.GetPageContainerList(page.PAG_ID, true).data[0].SubContainers[0].PageComponents[0]).childComponents.Count);
