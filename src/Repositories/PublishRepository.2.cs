@@ -593,7 +593,7 @@ namespace Dashboard.Backend.BLL.Repositories
                     else if (input.type == 5) //Component
                     {
                         newpack.PACK_PcomID = input.id;
-                        var _pcomEntity = db.PCOM_PAGE_COMPONENT.FirstOrDefault(t => t.PCOM_ID == input.id);
+                        var _pcomEntity = db.PCOM_PAGE_COMPONENT.AsNoTracking().FirstOrDefault(t => t.PCOM_ID == input.id);
                         if (_pcomEntity == null)
                         {
                             return DTO.Response.ServiceResult<object>.Fail(
@@ -601,8 +601,8 @@ namespace Dashboard.Backend.BLL.Repositories
                                 Constant.Messages.ContentNotFound);
                         }
 
-                        // _pcomEntity tracked (AsNoTracking olmadan) okunur; GetRecursivePcom içindeki
-                        // context.PCOM_PAGE_COMPONENT.Find(...) böylece aynı instance'ı döner.
+                        // _pcomEntity AsNoTracking okunur; GetRecursivePcom içindeki
+                        // context.PCOM_PAGE_COMPONENT.Find(...) böylece ayrı bir instance döner ve alt bileşenler bir kez eklenir.
                         var _comEntity = _componentRepository.Get(x => x.COM_ID == _pcomEntity.PCOM_ComponentID);
 
                         if (_comEntity == null)
@@ -868,11 +868,9 @@ namespace Dashboard.Backend.BLL.Repositories
                     //Recursive olarak alt containerları da ekliyoruz
                     if (container.SubContainers != null && container.SubContainers.Any())
                     {
-                        foreach (var subContainer in container.SubContainers)
-                        {
-                            List<string> subCreatedPackIds = CreateRecursiveContainerPackage(input, userId, db, subContainer.ParentID);
-                            createdPackIds.AddRange(subCreatedPackIds);
-                        }
+                        // Tek çağrı bu containerın tüm alt containerlarını paketler.
+                        List<string> subCreatedPackIds = CreateRecursiveContainerPackage(input, userId, db, container.Id);
+                        createdPackIds.AddRange(subCreatedPackIds);
                     }
                 }
             }

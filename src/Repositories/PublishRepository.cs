@@ -681,7 +681,9 @@ namespace Dashboard.Backend.BLL.Repositories
                     {
                         package.PACK_PcomID = input.id;
 
-                        var pcomData = db.PCOM_PAGE_COMPONENT.FirstOrDefault(t => t.PCOM_ID == input.id);
+                        // Read untracked, so the Find in GetRecursivePcom loads its own instance and
+                        // the children are added to this one once.
+                        var pcomData = db.PCOM_PAGE_COMPONENT.AsNoTracking().FirstOrDefault(t => t.PCOM_ID == input.id);
                         if (pcomData == null)
                         {
                             response = ServiceResult<object>.Fail("Sayfadaki bileşen bulunamadı (id: " + input.id + ")", Messages.ContentNotFound);

@@ -111,6 +111,8 @@ namespace Dashboard.Backend.Tests
             Assert.Equal(new[] { s.Folder.FLT_ParentID.Value, s.Folder.FLT_ID }, file.typeChain.Select(c => c.id));
             Assert.Equal("v", JsonConvert.DeserializeObject<PSetting.SettingModel>((await Single(4, s.Setting.SET_ID, p => p.PACK_SettingID == s.Setting.SET_ID)).PACK_Object).value);
             Assert.Equal(s.Page.PAG_ID, (await Single(5, s.Child.PCOM_ID, p => p.PACK_PcomID == s.Child.PCOM_ID)).PACK_PageID);
+            var parent = JsonConvert.DeserializeObject<PPcom.PcomModel>((await Single(5, s.Pcom.PCOM_ID, p => p.PACK_PcomID == s.Pcom.PCOM_ID)).PACK_Object);
+            Assert.Equal(s.Child.PCOM_ID, parent.subPcomModels.Single().id);
             var order = JsonConvert.DeserializeObject<PPageOrder.PageOrderModel>((await Single(7, s.Page.PAG_ID, p => true)).PACK_Object);
             Assert.Equal(new[] { s.First.PAG_ID, s.Second.PAG_ID }, order.items.Select(i => i.id));
 
