@@ -6,6 +6,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 using System.Text;
 using System.Threading.Tasks;
 
@@ -104,8 +105,8 @@ public class BackupService : IBackupService
     }
 
     /// <summary>
-    /// Both '%Log%' and '%log%' are listed so the filter holds even under a case-sensitive
-    /// collation; any name containing "log" (e.g. "Catalog") is skipped too.
+    /// Names holding Log as a word are skipped (AuditLog, LOG_LOG, APP_LOGS), but not names that
+    /// merely contain the letters, such as Blog or Catalog.
     /// </summary>
     private async Task<List<string>> GetTablesExcludingLogsAsync()
     {
@@ -121,8 +122,8 @@ public class BackupService : IBackupService
                         FROM INFORMATION_SCHEMA.TABLES
                         WHERE TABLE_TYPE = 'BASE TABLE'
                         AND TABLE_SCHEMA = 'dbo'
-                        AND TABLE_NAME NOT LIKE '%Log%'
-                        AND TABLE_NAME NOT LIKE '%log%'
+                        AND TABLE_NAME COLLATE Latin1_General_CS_AS NOT LIKE '%Log%'
+                        AND '_' + TABLE_NAME + '_' NOT LIKE '%[_]LOG[_S]%'
                         AND TABLE_NAME NOT LIKE '%package%'
                         ORDER BY TABLE_NAME";
 
@@ -177,9 +178,10 @@ public class BackupService : IBackupService
             }
             catch (Exception ex)
             {
-                // A failing table keeps its "-- Table:" header but gets no rows, and the script
-                // carries on with the next table.
+                // A failing table is logged and rethrown, so the backup fails rather than leave
+                // the table out or short.
                 _logger.LogWarning("Tablo {TableName} işlenirken hata: {Error}", tableName, ex.Message);
+                throw;
             }
         }
 
@@ -187,8 +189,8 @@ public class BackupService : IBackupService
     }
 
     /// <summary>
-    /// Returns an empty string when the table has no rows or the read fails; a partly read table
-    /// keeps the INSERTs built before the error.
+    /// Returns an empty string when the table has no rows and no identity column; a failed read
+    /// is logged and rethrown, so no partly read table is returned.
     /// </summary>
     private string? GetTableDataScript(SqlConnection connection, string tableName)
     {
@@ -209,6 +211,14 @@ public class BackupService : IBackupService
             }
 
             var columnList = string.Join(", ", columns);
+
+            // Explicit values reach an identity column only with IDENTITY_INSERT on, so the rows of
+            // such a table are wrapped in ON and OFF.
+            var hasIdentity = reader.GetColumnSchema().Any(c => c.IsIdentity == true);
+            if (hasIdentity)
+            {
+                script.AppendLine($"SET IDENTITY_INSERT [{quotedTableName}] ON;");
+            }
 
             while (reader.Read())
             {
@@ -236,28 +246,50 @@ public class BackupService : IBackupService
                         else
                         {
                             // Millisecond precision, so datetime2 ticks finer than 1 ms are cut
-                            // off in the script.
-                            values.Add($"'{((DateTime)value):yyyy-MM-dd HH:mm:ss.fff}'");
+                            // off in the script; the invariant culture keeps ':' in the time.
+                            values.Add(string.Format(CultureInfo.InvariantCulture, "'{0:yyyy-MM-dd HH:mm:ss.fff}'", value));
                         }
                     }
                     else if (value is bool boolValue)
                     {
                         values.Add(boolValue ? "1" : "0");
                     }
+                    else if (value is byte[] bytes)
+                    {
+                        // Binary values are written as hex literals, e.g. 0x0A1B.
+                        values.Add("0x" + Convert.ToHexString(bytes));
+                    }
+                    else if (value is DateTimeOffset)
+                    {
+                        // Offsets keep their fraction and zone, e.g.
+                        // '2024-01-15 10:30:00.0000000 +03:00'.
+                        values.Add(string.Format(CultureInfo.InvariantCulture, "'{0:yyyy-MM-dd HH:mm:ss.fffffff zzz}'", value));
+                    }
+                    else if (value is Guid || value is TimeSpan)
+                    {
+                        // uniqueidentifier and time values are quoted, e.g. '12:30:00'.
+                        values.Add(string.Format(CultureInfo.InvariantCulture, "'{0}'", value));
+                    }
                     else
                     {
                         // Invariant culture keeps "." as the decimal separator on any server
-                        // locale; other types such as Guid or byte[] get their ToString form here.
+                        // locale.
                         values.Add(Convert.ToString(value, CultureInfo.InvariantCulture)!);
                     }
                 }
                 
                 script.AppendLine($"{string.Join(", ", values)});");
             }
+
+            if (hasIdentity)
+            {
+                script.AppendLine($"SET IDENTITY_INSERT [{quotedTableName}] OFF;");
+            }
         }
         catch (Exception ex)
         {
             _logger.LogWarning("Tablo verisi alırken hata ({TableName}): {Error}", tableName, ex.Message);
+            throw;
         }
 
         return script.ToString();

@@ -2,11 +2,12 @@
  * Writes a SQL script of INSERT statements for the data in the dbo base tables of the configured
  * database into a Backups folder beside the application. CreateBackupAsync first lists table
  * names, skipping those that match log or package patterns. GenerateBackupScript then opens one
- * connection and asks GetTableDataScript for each table's rows in turn. Errors are caught at every
- * level: a failed listing yields no tables and a failed result, while a failed table only logs a
- * warning and leaves that section short or empty. The script carries data only, no schema.
+ * connection and asks GetTableDataScript for each table's rows in turn. A failed listing yields no
+ * tables and a failed result, and a failed table is logged and fails the whole backup, so no short
+ * script is written. The script carries data only, no schema.
  */
 using System.Data;
+using System.Globalization;
 using System.Text;
 using System.Text.RegularExpressions;
 using Microsoft.Data.SqlClient;
@@ -121,14 +122,15 @@ public class BackupService : IBackupService
                 await connection.OpenAsync();
 
                 // Only base tables in the dbo schema, sorted by name; views are excluded, as are
-                // names containing Log, log or package, e.g. AuditLog.
+                // names holding Log as a word (AuditLog, LOG_LOG, APP_LOGS) or package; Blog and
+                // Catalog stay in.
                 string query = @"
                         SELECT TABLE_NAME
                         FROM INFORMATION_SCHEMA.TABLES
                         WHERE TABLE_TYPE = 'BASE TABLE'
                         AND TABLE_SCHEMA = 'dbo'
-                        AND TABLE_NAME NOT LIKE '%Log%'
-                        AND TABLE_NAME NOT LIKE '%log%'
+                        AND TABLE_NAME COLLATE Latin1_General_CS_AS NOT LIKE '%Log%'
+                        AND '_' + TABLE_NAME + '_' NOT LIKE '%[_]LOG[_S]%'
                         AND TABLE_NAME NOT LIKE '%package%'
                         ORDER BY TABLE_NAME";
 
@@ -173,7 +175,8 @@ public class BackupService : IBackupService
 
             foreach (string tableName in tables)
             {
-                // A failure on one table is logged as a warning and the loop moves on to the next.
+                // A failure on one table is logged as a warning and rethrown, so the backup fails
+                // rather than leave the table out or short.
                 try
                 {
                     script.AppendLine($"-- Table: {tableName}");
@@ -189,6 +192,7 @@ public class BackupService : IBackupService
                 catch (Exception ex)
                 {
                     _logger.LogWarning("Tablo " + tableName + " işlenirken hata: " + ex.Message);
+                    throw;
                 }
             }
         }
@@ -226,8 +230,16 @@ public class BackupService : IBackupService
                     }
                     string columnList = string.Join(", ", columns);
 
+                    // Explicit values reach an identity column only with IDENTITY_INSERT on, so the
+                    // rows of such a table are wrapped in ON and OFF.
+                    bool hasIdentity = reader.GetColumnSchema().Any(c => c.IsIdentity == true);
+                    if (hasIdentity)
+                    {
+                        tableScript.AppendLine($"SET IDENTITY_INSERT [{tableName}] ON;");
+                    }
+
                     // Each row becomes one INSERT line repeating the full column list, so an empty
-                    // table contributes only its header comment.
+                    // table contributes only its header comment and any IDENTITY_INSERT lines.
                     while (reader.Read())
                     {
                         tableScript.Append($"INSERT INTO [{tableName}] ({columnList}) VALUES (");
@@ -249,32 +261,54 @@ public class BackupService : IBackupService
                             else if (value is DateTime)
                             {
                                 // Dates keep millisecond precision; ticks below a millisecond are
-                                // dropped.
-                                values.Add($"'{(DateTime)value:yyyy-MM-dd HH:mm:ss.fff}'");
+                                // dropped. The invariant culture keeps ':' between the time parts.
+                                values.Add(string.Format(CultureInfo.InvariantCulture, "'{0:yyyy-MM-dd HH:mm:ss.fff}'", value));
                             }
                             else if (value is bool)
                             {
                                 // Booleans are written as 1 or 0 for bit columns.
                                 values.Add((bool)value ? "1" : "0");
                             }
+                            else if (value is byte[])
+                            {
+                                // Binary values are written as hex literals, e.g. 0x0A1B.
+                                values.Add("0x" + Convert.ToHexString((byte[])value));
+                            }
+                            else if (value is DateTimeOffset)
+                            {
+                                // Offsets keep their fraction and zone, e.g.
+                                // '2024-01-15 10:30:00.0000000 +03:00'.
+                                values.Add(string.Format(CultureInfo.InvariantCulture, "'{0:yyyy-MM-dd HH:mm:ss.fffffff zzz}'", value));
+                            }
+                            else if (value is Guid || value is TimeSpan)
+                            {
+                                // uniqueidentifier and time values are quoted, e.g. '12:30:00'.
+                                values.Add(string.Format(CultureInfo.InvariantCulture, "'{0}'", value));
+                            }
                             else
                             {
-                                // Every other type, such as numbers, is written as its ToString
-                                // text without quotes.
-                                values.Add(value.ToString()!);
+                                // Every other type, such as numbers, is written as its invariant
+                                // text without quotes, so a decimal keeps its '.' on any culture.
+                                values.Add(Convert.ToString(value, CultureInfo.InvariantCulture)!);
                             }
                         }
 
                         tableScript.AppendLine($"{string.Join(", ", values)});");
+                    }
+
+                    if (hasIdentity)
+                    {
+                        tableScript.AppendLine($"SET IDENTITY_INSERT [{tableName}] OFF;");
                     }
                 }
             }
         }
         catch (Exception ex)
         {
-            // Rows appended before the error stay in the returned text, so a table can be cut
-            // short rather than left out.
+            // The error is rethrown, so a table cut short fails the backup instead of being
+            // written short.
             _logger.LogWarning("Tablo verisi alırken hata (" + tableName + "): " + ex.Message);
+            throw;
         }
 
         return tableScript.ToString();

@@ -382,6 +382,17 @@ public class FileService : IFileService
                 ? GenerateGuidFileName(file.FileName)
                 : SanitizeFileName(filename);
 
+            // The stored name's extension must be on the list too, not only the uploaded file's.
+            if (!AllowedExtensions.Contains(Path.GetExtension(safeFileName)))
+            {
+                return new ServiceResult<string>
+                {
+                    Data = null,
+                    Success = false,
+                    Message = "Bu dosya türü yüklenemez."
+                };
+            }
+
             // Resolving to a full path first makes the combined path independent of the working
             // directory; CreateDirectory does nothing when the folder exists.
             var fullUploadDir = Path.GetFullPath(uploadPath);

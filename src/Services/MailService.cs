@@ -39,6 +39,7 @@ namespace Dashboard.Backend.BLL.Services
             // The body is built once, before the loop, so the template is read and filled a single
             // time for the whole call.
             var mailBody = MailHelper.BuildTemplateAsync(templateName, replacements, _configuration); // (Onay E-posta şablonu, şablon içeriği, Configuration)
+            var sent = false;
 
             foreach (var mailTo in mailAdresses)
             {
@@ -49,7 +50,7 @@ namespace Dashboard.Backend.BLL.Services
                     try
                     {
                         MailHelper.SendMail(_settingService, mailTo.Trim(), mailTitle, mailBody, null, ""); // (Alıcı, Konu, Şablon, Resim)
-                        return true;
+                        sent = true;
                     }
                     catch (Exception ex)
                     {
@@ -59,9 +60,8 @@ namespace Dashboard.Backend.BLL.Services
                     }
                 }
             }
-            // Reached when the list is empty, holds only blank entries, or every send attempt
-            // threw.
-            return false;
+            // False when the list is empty, holds only blank entries, or every send attempt threw.
+            return sent;
         }
     }
 }

@@ -150,8 +150,8 @@ namespace Dashboard.Backend.BLL.Services
                 // through newItem.MNU_ID, which is read only after Add.
                 _menuRepository.Add(newItem);
                 // Children are read from the source item, not the copy, so each level copies the
-                // original tree.
-                IList<Menu> subMenuItems = _menuRepository.GetList(x => x.MNU_ParentID == item.MNU_ID);
+                // original tree; the copy itself is left out when it sits under its source.
+                IList<Menu> subMenuItems = _menuRepository.GetList(x => x.MNU_ParentID == item.MNU_ID && x.MNU_ID != newItem.MNU_ID);
 
                 foreach (var subItem in subMenuItems)
                 {

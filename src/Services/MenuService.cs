@@ -172,7 +172,9 @@ namespace Dashboard.Backend.BLL.Services
                 };
                 _menuRepository.Add(newItem);
 
-                var items = _menuRepository.GetList(x => x.MNU_ParentID == item.MNU_ID);
+                // The new copy is left out, so a copy placed under its own source is not copied
+                // again.
+                var items = _menuRepository.GetList(x => x.MNU_ParentID == item.MNU_ID && x.MNU_ID != newItem.MNU_ID);
 
                 foreach (var menu in items)
                 {

@@ -226,14 +226,10 @@ namespace Dashboard.Backend.BLL.Services
 
         public Page GetPageBySlugAndParentSlug(string slug, string parentSlug, int defaultPublishStatus = 0)
         {      
-            // Looks up the first page with this slug to get the parent, so parentSlug is compared
-            // against that page's parent only, whichever page the final lookup returns. Throws
-            // when no page has the slug.
-            var parentPageId = _pageRepository.Get(t => t.PAG_Slug == slug).PAG_ParentID;
-
-            var parentPageObj = _pageRepository.Get(t => t.PAG_ID == parentPageId);
+            // parentSlug is compared with each candidate's own parent, so a slug shared under
+            // several parents finds the page under the named one; no match gives null.
             return _pageRepository.Get(t =>
-                t.PAG_Slug == slug && (!string.IsNullOrEmpty(parentSlug) ? parentPageObj.PAG_Slug == parentSlug : true)
+                t.PAG_Slug == slug && (!string.IsNullOrEmpty(parentSlug) ? t.ParentPage.PAG_Slug == parentSlug : true)
                 && t.PAG_PublishStatus == defaultPublishStatus);
         }
 

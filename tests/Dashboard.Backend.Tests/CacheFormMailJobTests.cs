@@ -146,7 +146,7 @@ namespace Dashboard.Backend.Tests
         }
 
         [Fact]
-        public async Task J59_SendMail_fills_the_template_and_sends_to_the_first_address_that_takes_it()
+        public async Task J59_SendMail_fills_the_template_and_sends_to_every_address_that_takes_it()
         {
             Directory.CreateDirectory(Path.Combine(_app.Root, "mail"));
             File.WriteAllText(Path.Combine(_app.Root, "mail", "j59.html"), "<p>Merhaba {name}, kodunuz {code}.</p>");
@@ -162,7 +162,7 @@ namespace Dashboard.Backend.Tests
             Assert.False(mail.SendMail(replacements, "j59.html", "J59 Nothing", new List<string> { "", "still not an address" }));
 
             var sent = _app.Store.ReceivedMail.Where(m => m.Headers["Subject"] == "J59 Code").ToList();
-            Assert.Equal("first@example.test", sent.Single().ToAddresses.Single().Address);
+            Assert.Equal(new[] { "first@example.test", "second@example.test" }, sent.Select(m => m.ToAddresses.Single().Address).OrderBy(a => a));
             Assert.Equal("cms@example.test", sent[0].FromAddress.Address);
             Assert.Contains("Merhaba Ayşe, kodunuz 4711.", sent[0].MessageParts[0].BodyData);
             Assert.DoesNotContain(_app.Store.ReceivedMail, m => m.Headers["Subject"] == "J59 Nothing");

@@ -112,6 +112,7 @@ namespace Dashboard.Backend.Tests
             }
             Assert.Equal("Dosya yüklenemedi", await Refused(folder, Upload("j31-tool.exe", Text("MZ"), "application/octet-stream")));
             Assert.Equal("Dosya yüklenemedi", await Refused(folder, Upload("j31-fake.png", Text("x"), "application/x-msdownload")));
+            Assert.Equal("Dosya yüklenemedi", (await files.UploadFile(User, new FileViewModel { folderID = folder, postedFile = Upload("j31-ok.png", Png(2, 2), "image/png"), saveName = true, name = "j31-tool.exe" }, AppFixture.Request())).message);
             Assert.Equal("Bu isimde bir dosya bu klasörde zaten mevcut.", await Refused(folder, Upload("j31-report.pdf", Text("%PDF"), "application/pdf")));
             Assert.Equal("Yüklemek istenen klasör bulunamadı", await Refused(987654, Upload("j31-x.pdf", Text("%PDF"), "application/pdf")));
             Assert.Equal("Dosya seçilmedi", await Refused(folder, null));

@@ -70,11 +70,15 @@ namespace Dashboard.Backend.Tests
             Assert.Equal($"root-{t}/child-{t}/leaf-{t}", detail.Data.PAG_Slug);
             Assert.Equal(($"leaf-{t} (tr)", "a|b"), (detail.Data.PAG_Title, string.Join("|", detail.Data.PageComponents)));
 
+            // A slug shared under two parents is found under the named one.
+            AddPage(pages, "shared-" + t, root.PAG_ID);
+            Assert.Equal(AddPage(pages, "shared-" + t, child.PAG_ID).PAG_ID, pages.GetPageBySlugAndParentSlug("shared-" + t, "child-" + t).PAG_ID);
+
             // An unknown id or slug.
             Assert.Null(pages.GetPageById(-1));
             Assert.False(pages.GetById(-1, false, false, false).Success);
             Assert.Null(pages.GetPageWithUrl($"root-{t}/nothing-{t}"));
-            Assert.ThrowsAny<Exception>(() => pages.GetPageBySlugAndParentSlug("nothing-" + t, null));
+            Assert.Null(pages.GetPageBySlugAndParentSlug("nothing-" + t, null));
         }
 
         [Fact]
@@ -155,6 +159,10 @@ namespace Dashboard.Backend.Tests
                 Assert.Equal("Second renamed", (await menus.GetByIdAsync(second.MNU_ID)).Data.MNU_Title);
                 Assert.False(db.MNU_MENU.Any(m => m.MNU_ID == first.MNU_ID));
             }
+            // A copy placed under its own source holds the source's children once.
+            var under = (await menus.Copy(top, top.MNU_ID)).Data;
+            using (var db = new DashboardContext())
+                Assert.Equal(new[] { "Second renamed" }, db.MNU_MENU.Where(m => m.MNU_ParentID == under.MNU_ID).Select(m => m.MNU_Title));
 
             var missing = menus.GetById(-1);
             Assert.Equal(("Menu not found.", Messages.ContentNotFound), (missing.Message, missing.ErrorCode));
