@@ -10,11 +10,9 @@ var builder = WebApplication.CreateBuilder(args);
 builder.Services.AddBLLServices(builder.Configuration);
 
 // What the BLL's constructors take and AddBLLServices leaves out.
-builder.Services.AddHttpClient("HttpClientWithSSLUntrusted")
-    .ConfigurePrimaryHttpMessageHandler(() => new HttpClientHandler
-    {
-        ServerCertificateCustomValidationCallback = HttpClientHandler.DangerousAcceptAnyServerCertificateValidator
-    });
+// The client the code names for the next CMS checks server certificates like any other, since
+// the sign-in credentials and bearer token go over it.
+builder.Services.AddHttpClient("HttpClientWithSSLUntrusted");
 builder.Services.AddAutoMapper(cfg => cfg.AddProfile<MappingProfile>());
 builder.Services.AddMemoryCache();
 

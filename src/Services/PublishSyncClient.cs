@@ -56,7 +56,7 @@ namespace Dashboard.Backend.BLL.Services
                 throw new InvalidOperationException("Yayın yapılacak hedef sunucu adresi (Ayar: 'nextCmsUrl') tanımlı değil.");
             }
 
-            using (var client = _clientFactory.CreateClient())
+            using (var client = _clientFactory.CreateClient("HttpClientWithSSLUntrusted"))
             {
                 var response = client.PostAsync(nextServer + "/auth/sync-login", content).Result;
                 var responseString = response.Content.ReadAsStringAsync().Result;
@@ -118,7 +118,7 @@ namespace Dashboard.Backend.BLL.Services
                     }
                 }
 
-                using (var client = _clientFactory.CreateClient())
+                using (var client = _clientFactory.CreateClient("HttpClientWithSSLUntrusted"))
                 {
                     client.DefaultRequestHeaders.Authorization = AuthHeaderHelper.Bearer(userToken);
                     client.BaseAddress = new Uri(serviceUrl);
@@ -167,7 +167,7 @@ namespace Dashboard.Backend.BLL.Services
         /// <returns>(true, null) başarı, (false, hata mesajı) herhangi bir yükleme hatasında.</returns>
         private (bool success, string error) UploadFiles(string targetServer, IEnumerable<string> links, string userToken, bool onlyMissing = false)
         {
-            using (var client = _clientFactory.CreateClient())
+            using (var client = _clientFactory.CreateClient("HttpClientWithSSLUntrusted"))
             {
                 client.DefaultRequestHeaders.Authorization = AuthHeaderHelper.Bearer(userToken);
                 return PublishFileTransfer.UploadManyAsync(client, targetServer, links, _baseConfig, onlyMissing, _logger).GetAwaiter().GetResult();
