@@ -75,19 +75,7 @@ public class ApiKeyManager : IApiKeyManager
 
         res.success = true;
         // Like the list, this returns the list item, leaving the key hash out.
-        var k = getResponse.Data;
-        res.data = new DTO.ApiKey.ApiKeyListItemDto
-        {
-            Id = k.API_ID,
-            OwnerUserId = k.API_OwnerUserId,
-            CreatedByUserId = k.API_CreatedByUserId,
-            Name = k.API_Name,
-            Prefix = k.API_Prefix,
-            Status = k.API_Status,
-            ExpiresAt = k.API_ExpiresAt,
-            LastUsedAt = k.API_LastUsedAt,
-            CreatedAt = k.API_CreatedAt
-        };
+        res.data = ToListItem(getResponse.Data);
 
         return res;
     }
@@ -104,22 +92,23 @@ public class ApiKeyManager : IApiKeyManager
         }
 
         res.success = true;
-        res.data = getResponse.Data.Select(k => new
-        DTO.ApiKey.ApiKeyListItemDto
-        {
-            Id = k.API_ID,
-            OwnerUserId = k.API_OwnerUserId,
-            CreatedByUserId = k.API_CreatedByUserId,
-            Name = k.API_Name,
-            Prefix = k.API_Prefix,
-            Status = k.API_Status,
-            ExpiresAt = k.API_ExpiresAt,
-            LastUsedAt = k.API_LastUsedAt,
-            CreatedAt = k.API_CreatedAt
-        }).ToList();
+        res.data = getResponse.Data.Select(ToListItem).ToList();
 
         return res;
     }
+
+    private static DTO.ApiKey.ApiKeyListItemDto ToListItem(ApiKey k) => new()
+    {
+        Id = k.API_ID,
+        OwnerUserId = k.API_OwnerUserId,
+        CreatedByUserId = k.API_CreatedByUserId,
+        Name = k.API_Name,
+        Prefix = k.API_Prefix,
+        Status = k.API_Status,
+        ExpiresAt = k.API_ExpiresAt,
+        LastUsedAt = k.API_LastUsedAt,
+        CreatedAt = k.API_CreatedAt
+    };
 
     /// <summary>
     /// The caller supplies the hash and prefix; this method never creates or hashes a key itself.
