@@ -45,19 +45,7 @@ public class ApiKeyManager : IApiKeyManager
         res.success = true;
         // A failed lookup leaves success false and returns only the service message; a success
         // here assumes Data is not null.
-        res.data = getResponse.Data.Select(k => new
-        DTO.ApiKey.ApiKeyListItemDto
-        {
-            Id = k.API_ID,
-            OwnerUserId = k.API_OwnerUserId,
-            CreatedByUserId = k.API_CreatedByUserId,
-            Name = k.API_Name,
-            Prefix = k.API_Prefix,
-            Status = k.API_Status,
-            ExpiresAt = k.API_ExpiresAt,
-            LastUsedAt = k.API_LastUsedAt,
-            CreatedAt = k.API_CreatedAt
-        }).ToList();
+        res.data = getResponse.Data.Select(ToListItem).ToList();
 
         return res;
     }
