@@ -31,9 +31,9 @@ namespace Dashboard.Backend.BLL.Services
 
         public List<string> GetActivePagesSlug()
         {
-            List<string> pageIds = _pageRepository.GetList(t => t.PAG_Status > 0).Select(t => t.PAG_Slug).ToList();
+            List<string> pageSlugs = _pageRepository.GetList(t => t.PAG_Status > 0).Select(t => t.PAG_Slug).ToList();
 
-            if (pageIds.Any()) return pageIds;
+            if (pageSlugs.Any()) return pageSlugs;
             return new List<string>();
         }
 
@@ -137,9 +137,9 @@ namespace Dashboard.Backend.BLL.Services
         /// </summary>
         public List<Page> GetAllParentPages(Page page, bool includeSelf = false)
         {
-            List<Page> pg = new List<Page>();
+            List<Page> parentPages = new List<Page>();
             if(includeSelf)
-                pg.Add(page);
+                parentPages.Add(page);
             
             while (page.PAG_ParentID.HasValue)
             {
@@ -156,12 +156,12 @@ namespace Dashboard.Backend.BLL.Services
                     .FirstOrDefault();
                 if (page == null)
                     break;
-                pg.Add(page);
+                parentPages.Add(page);
             }
 
             // Parents are collected nearest first; reversing puts the root at index 0.
-            pg.Reverse();
-            return pg;
+            parentPages.Reverse();
+            return parentPages;
         }
 
         public Page GetPageById(int? id)
@@ -293,8 +293,8 @@ namespace Dashboard.Backend.BLL.Services
                 List<Page> pages = new List<Page>();
                 foreach (Page item in list)
                 {
-                    Page dasas = UserLevelAllowedPageDetail(item.PAG_ID, pageidstr);
-                    if (dasas != null)
+                    Page allowedPage = UserLevelAllowedPageDetail(item.PAG_ID, pageidstr);
+                    if (allowedPage != null)
                         pages.Add(item);
                 }
                 list = pages;
@@ -308,10 +308,10 @@ namespace Dashboard.Backend.BLL.Services
         /// </summary>
         public Page UserLevelAllowedPageDetail(int? pageID, List<string> allowedPages)
         {
-            List<int> pageidstr = new List<int>();
+            List<int> allowedPageIds = new List<int>();
             try
             {
-                pageidstr = allowedPages.Select(t => int.Parse(t)).ToList();
+                allowedPageIds = allowedPages.Select(t => int.Parse(t)).ToList();
             }
             catch
             {
@@ -324,15 +324,15 @@ namespace Dashboard.Backend.BLL.Services
             if (page == null)
                 return null;
 
-            if (!pageidstr.Any(t => t.Equals(pageID)))
+            if (!allowedPageIds.Any(t => t.Equals(pageID)))
             {
-                var dummyPage = page;                
-                while (dummyPage != null)
+                var ancestor = page;                
+                while (ancestor != null)
                 {                    
                     // Walks up one parent per step and returns the original page as soon as an
                     // ancestor id is allowed.
-                    dummyPage = dummyPage.PAG_ParentID.HasValue ? _pageRepository.GetPageWithParent(dummyPage.PAG_ParentID.Value) : null;
-                    if (dummyPage != null && pageidstr.Any(t => t.Equals(dummyPage.PAG_ID)))
+                    ancestor = ancestor.PAG_ParentID.HasValue ? _pageRepository.GetPageWithParent(ancestor.PAG_ParentID.Value) : null;
+                    if (ancestor != null && allowedPageIds.Any(t => t.Equals(ancestor.PAG_ID)))
                         return page;
                 }
                 return null;
