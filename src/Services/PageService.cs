@@ -220,8 +220,7 @@ namespace Dashboard.Backend.BLL.Services
                 parentpage = _pageRepository.Get(t => t.PAG_ID == parentpage.PAG_ParentID);
             }
             urlParcalari.Reverse();
-            string jointUrl = string.Join("/", urlParcalari);
-            return jointUrl;
+            return string.Join("/", urlParcalari);
         }
 
         public Page GetPageBySlugAndParentSlug(string slug, string parentSlug, int defaultPublishStatus = 0)
