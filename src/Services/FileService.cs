@@ -29,12 +29,12 @@ public class FileService : IFileService
 
     public ServiceResult<DAL.Entity.File> Add(DAL.Entity.File file)
     {
-        var file1 = _fileRepository.Add(file);
-        if (file1 != null)
+        var addedFile = _fileRepository.Add(file);
+        if (addedFile != null)
         {
             return new ServiceResult<DAL.Entity.File>
             {
-                Data = file1,
+                Data = addedFile,
                 Message = "File uploaded",
                 Success = true
             };
@@ -200,12 +200,12 @@ public class FileService : IFileService
 
     public ServiceResult<DAL.Entity.File> Update(DAL.Entity.File file)
     {
-        var file1 = _fileRepository.Update(file);
-        if (file1 != null)
+        var updatedFile = _fileRepository.Update(file);
+        if (updatedFile != null)
         {
             return new ServiceResult<DAL.Entity.File>
             {
-                Data = file1,
+                Data = updatedFile,
                 Message = "File updated",
                 Success = true
             };
