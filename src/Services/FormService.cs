@@ -35,9 +35,9 @@ namespace Dashboard.Backend.BLL.Services
             var res = new ServiceResult<Form>();
             try
             {
-                var makeAdd = await _formRepository.AddAsync(form);
+                var addedForm = await _formRepository.AddAsync(form);
 
-                res = ServiceResult<Form>.Ok(makeAdd, Messages.Added);
+                res = ServiceResult<Form>.Ok(addedForm, Messages.Added);
             }
             catch (Exception ex)
             {
@@ -118,8 +118,8 @@ namespace Dashboard.Backend.BLL.Services
             var res = new ServiceResult<List<Form>>();
             try
             {
-                var makeGet = _formRepository.GetList().ToList();
-                res = ServiceResult<List<Form>>.Ok(makeGet, Messages.Success);
+                var forms = _formRepository.GetList().ToList();
+                res = ServiceResult<List<Form>>.Ok(forms, Messages.Success);
             }
             catch (Exception ex)
             {
