@@ -13,9 +13,9 @@ namespace Dashboard.Backend.BLL.Services
     public class ComponentTypeService : IComponentTypeService
     {
         private readonly IComponentTypeRepository _componentTypeRepository;
-        public ComponentTypeService(IComponentTypeRepository componentRepository)
+        public ComponentTypeService(IComponentTypeRepository componentTypeRepository)
         {
-            _componentTypeRepository = componentRepository;
+            _componentTypeRepository = componentTypeRepository;
         }
 
         public ServiceResult<ComponentType> Get(Expression<Func<ComponentType, bool>>? filter = null)
@@ -59,13 +59,13 @@ namespace Dashboard.Backend.BLL.Services
         /// </summary>
         public ServiceResult<List<ComponentType>> GetList()
         {
-            IList<ComponentType> lst = _componentTypeRepository.GetList();
-            if (lst.Any())
+            IList<ComponentType> componentTypes = _componentTypeRepository.GetList();
+            if (componentTypes.Any())
             {
                 return new ServiceResult<List<ComponentType>>
                 {
                     Success = true,
-                    Data = lst.ToList()
+                    Data = componentTypes.ToList()
                 };
             }
             return new ServiceResult<List<ComponentType>>
