@@ -21,11 +21,11 @@ namespace Dashboard.Backend.BLL.Services
         {
             // Data holds whatever the repository returns, possibly null, and Success is still
             // true.
-            Container cont = _containerRepository.Add(container);
+            Container addedContainer = _containerRepository.Add(container);
             return new ServiceResult<Container>
             {
                 Success = true,
-                Data = cont
+                Data = addedContainer
             };
 
         }
@@ -56,10 +56,10 @@ namespace Dashboard.Backend.BLL.Services
         public ServiceResult<Container> GetById(int containerId)
         {
             ServiceResult<Container> result = new();
-            Container con = _containerRepository.Get(t => t.CON_ID == containerId);
-            if (con != null)
+            Container container = _containerRepository.Get(t => t.CON_ID == containerId);
+            if (container != null)
             {
-                result.Data = con;
+                result.Data = container;
                 result.Success = true;
             }
             return result;
