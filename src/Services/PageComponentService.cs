@@ -103,12 +103,12 @@ namespace Dashboard.Backend.BLL.Services
 
         public ServiceResult<PageComponent> GetById(int id)
         {
-            PageComponent? cache = _pageComponentRepository.Get(t => t.PCOM_ID == id);
-            if (cache != null)
+            PageComponent? pageComponent = _pageComponentRepository.Get(t => t.PCOM_ID == id);
+            if (pageComponent != null)
             {
                 return new ServiceResult<PageComponent>
                 {
-                    Data = cache,
+                    Data = pageComponent,
                     Success = true
                 };
             }
@@ -124,12 +124,12 @@ namespace Dashboard.Backend.BLL.Services
         {
             // Several rows may share a component ID; the result is whichever single row the
             // repository's Get returns for that filter.
-            PageComponent? cache = _pageComponentRepository.Get(t => t.PCOM_ComponentID == pcomComponentId);
-            if (cache != null)
+            PageComponent? pageComponent = _pageComponentRepository.Get(t => t.PCOM_ComponentID == pcomComponentId);
+            if (pageComponent != null)
             {
                 return new ServiceResult<PageComponent>
                 {
-                    Data = cache,
+                    Data = pageComponent,
                     Success = true
                 };
             }
