@@ -96,10 +96,10 @@ namespace Dashboard.Backend.BLL.Services
         }
         public ServiceResult<User> GetById(int userid)
         {
-            var response = _userRepository.Get(u => u.USR_ID == userid);
-            if (response != null)
+            var user = _userRepository.Get(u => u.USR_ID == userid);
+            if (user != null)
             {
-                return new ServiceResult<User> { Data = response, Success = true };
+                return new ServiceResult<User> { Data = user, Success = true };
             }
             else
             {
