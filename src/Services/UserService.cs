@@ -43,8 +43,7 @@ namespace Dashboard.Backend.BLL.Services
                 return new List<OperationClaim>();
             }
 
-            var query = _operationClaimRepository.Table().Where(oc => userClaimIds.Contains(oc.OC_ID)).ToList();
-            return query;
+            return _operationClaimRepository.Table().Where(oc => userClaimIds.Contains(oc.OC_ID)).ToList();
         }
         public List<int> GetAllowedPages(User user)
         {
@@ -119,8 +118,7 @@ namespace Dashboard.Backend.BLL.Services
                 return new List<RolePermission>();
             }
 
-            var query = _rolePermissionRepository.Table().Where(oc => userClaimIds.Contains(oc.ROLE_RoleId)).ToList();
-            return query;
+            return _rolePermissionRepository.Table().Where(rp => userClaimIds.Contains(rp.ROLE_RoleId)).ToList();
         }
 
         public User GetByRefreshTokenHash(string refreshToken)
