@@ -66,25 +66,25 @@ namespace Dashboard.Backend.BLL.Services
                 log.LOG_NewValue = JsonConvert.SerializeObject(newvalue, Formatting.Indented, new JsonSerializerSettings { ReferenceLoopHandling = ReferenceLoopHandling.Ignore });
             }
 
-            var val = new LogValue();
-            val.tableName = _tableName;
-            val.recordType = _recordType;
-            val.recordID = _recordID;
-            val.status = _status;
+            var logValue = new LogValue();
+            logValue.tableName = _tableName;
+            logValue.recordType = _recordType;
+            logValue.recordID = _recordID;
+            logValue.status = _status;
 
             if (newvalue != null && _type == Enums.LogType.ContentStatusUpdate)
             {
                 // Only for content status updates, the note is read by reflection from a property
                 // named exactly editorNote on newvalue, so the passed object must carry it. A null
                 // note stays null, and every other case stores an empty string.
-                val.editorNote = newvalue.GetType().GetProperty("editorNote").GetValue(newvalue, null)?.ToString();
+                logValue.editorNote = newvalue.GetType().GetProperty("editorNote").GetValue(newvalue, null)?.ToString();
             }
             else
             {
-                val.editorNote = "";
+                logValue.editorNote = "";
             }
 
-            log.LOG_Value = JsonConvert.SerializeObject(val, Formatting.Indented, new JsonSerializerSettings { ReferenceLoopHandling = ReferenceLoopHandling.Ignore });
+            log.LOG_Value = JsonConvert.SerializeObject(logValue, Formatting.Indented, new JsonSerializerSettings { ReferenceLoopHandling = ReferenceLoopHandling.Ignore });
 
             _logRepository.Add(log);
         }
