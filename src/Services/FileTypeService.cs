@@ -55,8 +55,8 @@ public class FileTypeService : IFileTypeService
     /// </summary>
     public ServiceResult<FileType> GetByDataId(int parentId, int id)
     {
-        var result = _repository.Get(t => t.FLT_ID == parentId);
-        if (result != null)
+        var parent = _repository.Get(t => t.FLT_ID == parentId);
+        if (parent != null)
         {
             var data = _repository.Get(t => t.FLT_ParentID == parentId && t.FLT_DataID == id);
             if (data != null)
