@@ -193,7 +193,7 @@ public class ApiKeyService : IApiKeyService
             API_Name = name,
             API_Prefix = prefix,
             API_KeyHash = hash,
-            API_Status = 1,
+            API_Status = (int)Enums.Status.Active,
             API_ExpiresAt = expiresAt,
             API_CreatedAt = DateTime.UtcNow
         };
@@ -208,7 +208,7 @@ public class ApiKeyService : IApiKeyService
             {
                 AKC_ApiKeyId = apiKey.API_ID,
                 AKC_PermissionId = permissionId,
-                AKC_Status = 1
+                AKC_Status = (int)Enums.Status.Active
             });
         }
 

@@ -7,6 +7,7 @@ using Dashboard.Backend.BLL.DTO.Response;
 using Dashboard.Backend.DAL.Entity;
 using Dashboard.Backend.BLL.Interfaces.Services;
 using Dashboard.Backend.BLL.Interfaces.Repositories;
+using Dashboard.Backend.DAL.Enums;
 
 namespace Dashboard.Backend.BLL.Services
 {
@@ -44,7 +45,7 @@ namespace Dashboard.Backend.BLL.Services
             var response = new ServiceResult<List<PageType>>();
             try
             {
-                var content = await _pageTypeRepository.GetListAsync(t => t.PGT_Status == 1);
+                var content = await _pageTypeRepository.GetListAsync(t => t.PGT_Status == (int)Enums.Status.Active);
                 response = ServiceResult<List<PageType>>.Ok(content.ToList(), Messages.Success);
             }
             catch (Exception ex)
