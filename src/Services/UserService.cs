@@ -43,8 +43,7 @@ namespace Dashboard.Backend.BLL.Services
                 return new List<OperationClaim>();
             }
 
-            var query = _operationClaimRepository.Table().Where(oc => userClaimIds.Contains(oc.OC_ID)).ToList();
-            return query;
+            return _operationClaimRepository.Table().Where(oc => userClaimIds.Contains(oc.OC_ID)).ToList();
         }
         public List<int> GetAllowedPages(User user)
         {
@@ -96,10 +95,10 @@ namespace Dashboard.Backend.BLL.Services
         }
         public ServiceResult<User> GetById(int userid)
         {
-            var response = _userRepository.Get(u => u.USR_ID == userid);
-            if (response != null)
+            var user = _userRepository.Get(u => u.USR_ID == userid);
+            if (user != null)
             {
-                return new ServiceResult<User> { Data = response, Success = true };
+                return new ServiceResult<User> { Data = user, Success = true };
             }
             else
             {
@@ -119,8 +118,7 @@ namespace Dashboard.Backend.BLL.Services
                 return new List<RolePermission>();
             }
 
-            var query = _rolePermissionRepository.Table().Where(oc => userClaimIds.Contains(oc.ROLE_RoleId)).ToList();
-            return query;
+            return _rolePermissionRepository.Table().Where(rp => userClaimIds.Contains(rp.ROLE_RoleId)).ToList();
         }
 
         public User GetByRefreshTokenHash(string refreshToken)
