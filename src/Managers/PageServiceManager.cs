@@ -43,9 +43,9 @@ public class PageServiceManager : IPageServicesManager
         var pcoms = _pageComponentService.GetListWithType<PcomNode>(t => t.PCOM_PageID == pageId && t.PCOM_Status == 1,
             t => new PcomNode(
                 t.PCOM_ID,
-                (int?)t.PCOM_ParentID,
-                (int?)t.PCOM_Order,
-                (string?)t.PCOM_Value,
+                t.PCOM_ParentID,
+                t.PCOM_Order,
+                t.PCOM_Value,
                 t.PComponent!.COM_Slug!
             )).Data ?? new List<PcomNode>();
 
@@ -66,13 +66,13 @@ public class PageServiceManager : IPageServicesManager
             foreach (var itemLink in pcoms.Where(t => t.ParentId == linksPcom.Id)
                                           .OrderBy(t => t.Order))
             {
-                int.TryParse(Child(itemLink, "item_order")?.Value, out var itwmOrder);
+                int.TryParse(Child(itemLink, "item_order")?.Value, out var itemOrder);
              
                 response.data.List.Add(new BlogDetailComponentLinksResponseItem() 
                 { 
                      Id = Child(itemLink, "item_id")?.Value ?? "",
                      Title= Child(itemLink, "item_title")?.Value ?? "",
-                     Order= itwmOrder
+                     Order= itemOrder
                 });
 
             }
