@@ -115,29 +115,29 @@ namespace Dashboard.Backend.BLL.Managers
         {
             var res = new GenericResponse<object>();
 
-            var containerService = _containerService.GetById(model.Id);
+            var container = _containerService.GetById(model.Id);
 
-            if (containerService.Success)
+            if (container.Success)
             {
                 // The container with slug "default-container" can only be saved under the exact
                 // name "Default Container", so its slug stays stable.
-                if(containerService.Data.CON_Slug == "default-container" && !model.Name.Equals("Default Container"))
+                if(container.Data.CON_Slug == "default-container" && !model.Name.Equals("Default Container"))
                 {
                     res.success = false;
                     res.message = "Default Container ismi değiştirilemez";
                     return res;
                 }
                 // A copy taken before the entity is changed below, so the log keeps the old name.
-                var oldValue = new ContainerDto(containerService.Data);
-                containerService.Data.CON_Name = model.Name;
-                containerService.Data.CON_Slug = GenericHelper.CreatorSlug(model.Name);
-                containerService.Data.CON_CSS = model.CSS;
-                _containerService.Update(containerService.Data); 
+                var oldValue = new ContainerDto(container.Data);
+                container.Data.CON_Name = model.Name;
+                container.Data.CON_Slug = GenericHelper.CreatorSlug(model.Name);
+                container.Data.CON_CSS = model.CSS;
+                _containerService.Update(container.Data); 
                 // A snapshot failure is logged as SNAPSHOT-ERROR and does not undo the update,
                 // which is already saved.
                 try
                 {
-                    await _versionService.CreateVersionAsync(1, containerService.Data.CON_PageID, 0, userId, null, null);
+                    await _versionService.CreateVersionAsync(1, container.Data.CON_PageID, 0, userId, null, null);
                 }
                 catch(Exception ex)
                 {
@@ -154,7 +154,7 @@ namespace Dashboard.Backend.BLL.Managers
                     );
                 }
 
-                var veri = new ContainerDto(containerService.Data);
+                var veri = new ContainerDto(container.Data);
 
                 _logService.AddLog(
                     userId.ToString(),
@@ -185,7 +185,7 @@ namespace Dashboard.Backend.BLL.Managers
             // with success false rather than null.
             var returnValue = new GenericResponse<List<ContainerDto>> { data = new() };
 
-            var data = GetRecursiveConatinersAndComponents(pageId,null, showPassives);
+            var data = GetRecursiveContainersAndComponents(pageId,null, showPassives);
 
             if(data.Any())
             {
@@ -231,7 +231,7 @@ namespace Dashboard.Backend.BLL.Managers
         /// Loads every container of the page once and builds the tree in memory from
         /// containerParentId down; null starts at the root containers.
         /// </summary>
-        private List<ContainerDto>? GetRecursiveConatinersAndComponents(int pageID, int? containerParentId, bool showpassives = false)
+        private List<ContainerDto>? GetRecursiveContainersAndComponents(int pageID, int? containerParentId, bool showpassives = false)
         {
             var allContainers = _containerService.GetList(x => x.CON_PageID == pageID);
 
@@ -293,8 +293,8 @@ namespace Dashboard.Backend.BLL.Managers
                t => new PageComponent() { PCOM_ID = t.PCOM_ID, PCOM_ParentID = t.PCOM_ParentID }).Data;
 
             if (component.subPcoms != null)
-                foreach (var a in component.subPcoms)
-                    componentSil(a);
+                foreach (var subPcom in component.subPcoms)
+                    componentSil(subPcom);
 
             _pageComponentService.Delete(component);
         }
