@@ -480,13 +480,13 @@ namespace Dashboard.Backend.BLL.Managers
                 // start with two backslashes, get backslash separators, and others get forward
                 // slashes.
                 string[] finalUploadPaths = allUploadPath.Split(',');
-                foreach (var singlePath_ in finalUploadPaths)
+                foreach (var singlePath in finalUploadPaths)
                 {
                     string finalPath;
-                    if (!singlePath_.StartsWith("\\\\"))
-                        finalPath = Path.Combine(singlePath_, mainfolder.Data.FLT_ID + "/" + pagefolder.Data.FLT_ID + "/");
+                    if (!singlePath.StartsWith("\\\\"))
+                        finalPath = Path.Combine(singlePath, mainfolder.Data.FLT_ID + "/" + pagefolder.Data.FLT_ID + "/");
                     else
-                        finalPath = Path.Combine(singlePath_, mainfolder.Data.FLT_ID + "\\" + pagefolder.Data.FLT_ID + "\\");
+                        finalPath = Path.Combine(singlePath, mainfolder.Data.FLT_ID + "\\" + pagefolder.Data.FLT_ID + "\\");
 
                     // returnUrl keeps the result of the last successful write. The row is created
                     // if at least one root accepted the file, even when the other roots failed.
@@ -581,13 +581,13 @@ namespace Dashboard.Backend.BLL.Managers
                 }
 
                 string[] finalUploadPaths = allUploadPath.Split(',');
-                foreach (var singlePath_ in finalUploadPaths)
+                foreach (var singlePath in finalUploadPaths)
                 {
                     string finalPath;
-                    if (!singlePath_.StartsWith("\\\\"))
-                        finalPath = Path.Combine(singlePath_, pagefolder.Data.FLT_ID + "/" + mainfolder.Data.FLT_ID + "/");
+                    if (!singlePath.StartsWith("\\\\"))
+                        finalPath = Path.Combine(singlePath, pagefolder.Data.FLT_ID + "/" + mainfolder.Data.FLT_ID + "/");
                     else
-                        finalPath = Path.Combine(singlePath_, pagefolder.Data.FLT_ID + "\\" + mainfolder.Data.FLT_ID + "\\");
+                        finalPath = Path.Combine(singlePath, pagefolder.Data.FLT_ID + "\\" + mainfolder.Data.FLT_ID + "\\");
 
                     var result = await _fileService.UploadFile(vm.postedFile, finalPath, targetSlug);
                     if (result.Success)
@@ -674,13 +674,13 @@ namespace Dashboard.Backend.BLL.Managers
                 }
 
                 string[] finalUploadPaths = allUploadPath.Split(',');
-                foreach (var singlePath_ in finalUploadPaths)
+                foreach (var singlePath in finalUploadPaths)
                 {
                     string finalPath;
-                    if (!singlePath_.StartsWith("\\\\"))
-                        finalPath = Path.Combine(singlePath_, mainfolder.Data.FLT_ID + "/" + pagefolder.Data.FLT_ID + "/");
+                    if (!singlePath.StartsWith("\\\\"))
+                        finalPath = Path.Combine(singlePath, mainfolder.Data.FLT_ID + "/" + pagefolder.Data.FLT_ID + "/");
                     else
-                        finalPath = Path.Combine(singlePath_, mainfolder.Data.FLT_ID + "\\" + pagefolder.Data.FLT_ID + "\\");
+                        finalPath = Path.Combine(singlePath, mainfolder.Data.FLT_ID + "\\" + pagefolder.Data.FLT_ID + "\\");
 
                     var result = await _fileService.UploadFile(vm.postedFile, finalPath, targetSlug);
                     if (result.Success)
@@ -788,18 +788,12 @@ namespace Dashboard.Backend.BLL.Managers
                     string relativePath = FolderPathHelper.ResolveRelativePath(_fileTypeService, folderResult.Data);
                     string[] finalUploadPaths = allUploadPath.Split(',');
 
-                    string localPath = "";
                     foreach (var singlePath in finalUploadPaths)
                     {
                         // Each root is combined with the relative path through
                         // SafePathHelper.Combine. Any exception it throws is handled by the catch
                         // below.
                         string finalDir = SafePathHelper.Combine(singlePath, relativePath);
-                        if (string.IsNullOrEmpty(localPath))
-                        {
-                            localPath = finalDir;
-
-                        }
 
                         // Target directories are created on demand for each root, so a newly
                         // created folder needs no setup on disk before the first upload.
