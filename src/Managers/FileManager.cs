@@ -531,11 +531,10 @@ namespace Dashboard.Backend.BLL.Managers
             {
                 string returnUrl = "";
                 string allUploadPath = _configuration["BaseConfig:UploadPath"];
-                // In this branch the variable named pagefolder holds the fixed root (id 2) and
-                // mainfolder holds the menu's own folder. The disk path and link are still built
-                // as root then child.
-                var pagefolder = _fileTypeService.GetById(2);
-                if (pagefolder == null || pagefolder.Data == null)
+                // As in the page branch, mainfolder holds the fixed root (id 2) and pagefolder
+                // holds the menu's own folder. The disk path and link are built as root then child.
+                var mainfolder = _fileTypeService.GetById(2);
+                if (mainfolder == null || mainfolder.Data == null)
                 {
                     FileType folder = new FileType()
                     {
@@ -543,10 +542,10 @@ namespace Dashboard.Backend.BLL.Managers
                         FLT_Name = "Menu Dosyaları",
                     };
                     _fileTypeService.Add(folder);
-                    pagefolder = _fileTypeService.GetById(2);
+                    mainfolder = _fileTypeService.GetById(2);
                 }
-                var mainfolder = _fileTypeService.GetByDataId(pagefolder.Data.FLT_ID, vm.dataID!.Value);
-                if (mainfolder == null || mainfolder.Data == null)
+                var pagefolder = _fileTypeService.GetByDataId(mainfolder.Data.FLT_ID, vm.dataID!.Value);
+                if (pagefolder == null || pagefolder.Data == null)
                 {
                     var menu = _menuService.GetById(vm.dataID!.Value);
                     if (menu?.Data != null)
@@ -555,10 +554,10 @@ namespace Dashboard.Backend.BLL.Managers
                         {
                             FLT_Name = menu.Data.MNU_Title,
                             FLT_DataID = vm.dataID!.Value,
-                            FLT_ParentID = pagefolder.Data.FLT_ID
+                            FLT_ParentID = mainfolder.Data.FLT_ID
                         };
                         _fileTypeService.Add(folder);
-                        mainfolder = _fileTypeService.GetByDataId(pagefolder.Data.FLT_ID, vm.dataID!.Value);
+                        pagefolder = _fileTypeService.GetByDataId(mainfolder.Data.FLT_ID, vm.dataID!.Value);
                     }
                     else
                     {
@@ -571,7 +570,7 @@ namespace Dashboard.Backend.BLL.Managers
                 string targetSlug = ResolveUploadFileName(vm);
                 if (vm.saveName)
                 {
-                    var existingFiles = _fileService.GetListByTypeId(mainfolder.Data.FLT_ID).Data;
+                    var existingFiles = _fileService.GetListByTypeId(pagefolder.Data.FLT_ID).Data;
                     if (existingFiles != null && existingFiles.Any(f => f.FL_Slug == targetSlug))
                     {
                         res.success = false;
@@ -585,9 +584,9 @@ namespace Dashboard.Backend.BLL.Managers
                 {
                     string finalPath;
                     if (!singlePath.StartsWith("\\\\"))
-                        finalPath = Path.Combine(singlePath, pagefolder.Data.FLT_ID + "/" + mainfolder.Data.FLT_ID + "/");
+                        finalPath = Path.Combine(singlePath, mainfolder.Data.FLT_ID + "/" + pagefolder.Data.FLT_ID + "/");
                     else
-                        finalPath = Path.Combine(singlePath, pagefolder.Data.FLT_ID + "\\" + mainfolder.Data.FLT_ID + "\\");
+                        finalPath = Path.Combine(singlePath, mainfolder.Data.FLT_ID + "\\" + pagefolder.Data.FLT_ID + "\\");
 
                     var result = await _fileService.UploadFile(vm.postedFile, finalPath, targetSlug);
                     if (result.Success)
@@ -601,11 +600,11 @@ namespace Dashboard.Backend.BLL.Managers
                     var fileDb = new File
                     {
                         FL_Date = DateTime.Now,
-                        FL_Link = "uploads/" + pagefolder.Data.FLT_ID + "/" + mainfolder.Data.FLT_ID + "/" + returnUrl,
+                        FL_Link = "uploads/" + mainfolder.Data.FLT_ID + "/" + pagefolder.Data.FLT_ID + "/" + returnUrl,
                         FL_Name = targetSlug,
                         FL_Slug = returnUrl,
                         FL_Status = 1,
-                        FL_TypeID = mainfolder.Data.FLT_ID
+                        FL_TypeID = pagefolder.Data.FLT_ID
                     };
                     if (_fileService.Add(fileDb).Success)
                     {
