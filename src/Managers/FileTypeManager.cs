@@ -169,8 +169,8 @@ namespace Dashboard.Backend.BLL.Managers
 
             GenericResponse<object> resp = new GenericResponse<object>();
 
-            var parsedId = int.TryParse(id, out var foundId);
-            if (!parsedId)
+            var idParsed = int.TryParse(id, out var foundId);
+            if (!idParsed)
             {
 
                 resp.message = "Id geçerli bir sayı olmalıdır.";
@@ -239,8 +239,8 @@ namespace Dashboard.Backend.BLL.Managers
 
             GenericResponse<object> resp = new GenericResponse<object>();
 
-            var task = _fileTypeService.GetById(dto.Id);
-            var selectedItem = task.Data;
+            var getResult = _fileTypeService.GetById(dto.Id);
+            var selectedItem = getResult.Data;
 
             if (selectedItem == null)
             {
