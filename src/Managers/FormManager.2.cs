@@ -55,7 +55,7 @@ namespace Dashboard.Backend.BLL.Managers
                     FRM_Type = 1,
                     FRM_Status = 0
                 };
-                var FormDatas = new List<FormData>();
+                var formDatas = new List<FormData>();
                 var fileDatas = new List<FormData>();
 
                 // Maksimum dosya sayısı (ör. 5'e kadar dosya izni)
@@ -100,20 +100,20 @@ namespace Dashboard.Backend.BLL.Managers
 
                 //Form ekle
                 var rForm = await _formService.Add(newForm);
-                FormDatas.Add(new FormData { FDT_Name = "Name", FDT_Value = !string.IsNullOrEmpty(req.name) ? req.name : "" });
-                FormDatas.Add(new FormData { FDT_Name = "Phone", FDT_Value = !string.IsNullOrEmpty(req.phone) ? req.phone : "" });
-                FormDatas.Add(new FormData { FDT_Name = "Email", FDT_Value = !string.IsNullOrEmpty(req.email) ? req.email : "" });
-                FormDatas.Add(new FormData { FDT_Name = "TCKN", FDT_Value = !string.IsNullOrEmpty(req.tckn) ? GenericHelper.Encrypt(req.tckn, _configuration) : "" });
-                FormDatas.Add(new FormData { FDT_Name = "Message", FDT_Value = !string.IsNullOrEmpty(req.message) ? req.message : "" });
-                FormDatas.Add(new FormData { FDT_Name = "Subject", FDT_Value = req.subject });
-                FormDatas.Add(new FormData { FDT_Name = "Purpose", FDT_Value = req.purpose });
-                FormDatas.Add(new FormData { FDT_Name = "Subscription", FDT_Value = !string.IsNullOrEmpty(req.newsletter.ToString()) ? req.newsletter.ToString() : "" });
-                FormDatas.Add(new FormData { FDT_Name = "KVKK", FDT_Value = req.kvkk.ToString() });
-                FormDatas.Add(new FormData { FDT_Name = "Aydınlatma Metni", FDT_Value = req.condition.ToString() });
-                FormDatas.Add(new FormData { FDT_Name = "Ip", FDT_Value = _httpContextAccessor.HttpContext.Connection.RemoteIpAddress?.ToString() ?? "" });
-                FormDatas.AddRange(fileDatas);
+                formDatas.Add(new FormData { FDT_Name = "Name", FDT_Value = !string.IsNullOrEmpty(req.name) ? req.name : "" });
+                formDatas.Add(new FormData { FDT_Name = "Phone", FDT_Value = !string.IsNullOrEmpty(req.phone) ? req.phone : "" });
+                formDatas.Add(new FormData { FDT_Name = "Email", FDT_Value = !string.IsNullOrEmpty(req.email) ? req.email : "" });
+                formDatas.Add(new FormData { FDT_Name = "TCKN", FDT_Value = !string.IsNullOrEmpty(req.tckn) ? GenericHelper.Encrypt(req.tckn, _configuration) : "" });
+                formDatas.Add(new FormData { FDT_Name = "Message", FDT_Value = !string.IsNullOrEmpty(req.message) ? req.message : "" });
+                formDatas.Add(new FormData { FDT_Name = "Subject", FDT_Value = req.subject });
+                formDatas.Add(new FormData { FDT_Name = "Purpose", FDT_Value = req.purpose });
+                formDatas.Add(new FormData { FDT_Name = "Subscription", FDT_Value = !string.IsNullOrEmpty(req.newsletter.ToString()) ? req.newsletter.ToString() : "" });
+                formDatas.Add(new FormData { FDT_Name = "KVKK", FDT_Value = req.kvkk.ToString() });
+                formDatas.Add(new FormData { FDT_Name = "Aydınlatma Metni", FDT_Value = req.condition.ToString() });
+                formDatas.Add(new FormData { FDT_Name = "Ip", FDT_Value = _httpContextAccessor.HttpContext.Connection.RemoteIpAddress?.ToString() ?? "" });
+                formDatas.AddRange(fileDatas);
 
-                foreach (var item in FormDatas)
+                foreach (var item in formDatas)
                 {
                     _formDataService.AddFormData(new FormData { FDT_FormID = rForm.Data.FRM_ID, FDT_Name = item.FDT_Name, FDT_Value = item.FDT_Value });
                 }

@@ -66,7 +66,7 @@ namespace Dashboard.Backend.BLL.Managers
 
 
 
-                List<FormData> FormDatas = new List<FormData>();
+                List<FormData> formDatas = new List<FormData>();
                 List<FormData> fileDatas = new List<FormData>();
 
                 // More than five files, or a file the server would run (SafePathHelper's blocked
@@ -125,28 +125,28 @@ namespace Dashboard.Backend.BLL.Managers
                 // The FRM_ID in this result is the foreign key for every FormData row added below.
                 var resultAdd = await _formService.Add(newForm);
 
-                FormDatas.Add(new FormData() { FDT_Name = "Name", FDT_Value = !string.IsNullOrEmpty(req.name) ? req.name : "" });
-                FormDatas.Add(new FormData() { FDT_Name = "Phone", FDT_Value = !string.IsNullOrEmpty(req.phone) ? req.phone : "" });
-                FormDatas.Add(new FormData() { FDT_Name = "Email", FDT_Value = !string.IsNullOrEmpty(req.email) ? req.email : "" });
+                formDatas.Add(new FormData() { FDT_Name = "Name", FDT_Value = !string.IsNullOrEmpty(req.name) ? req.name : "" });
+                formDatas.Add(new FormData() { FDT_Name = "Phone", FDT_Value = !string.IsNullOrEmpty(req.phone) ? req.phone : "" });
+                formDatas.Add(new FormData() { FDT_Name = "Email", FDT_Value = !string.IsNullOrEmpty(req.email) ? req.email : "" });
                 // The national ID is stored only in encrypted form. Empty input is stored as "".
-                FormDatas.Add(new FormData() { FDT_Name = "TCKN", FDT_Value = !string.IsNullOrEmpty(req.tckn) ? GenericHelper.Encrypt(req.tckn, _configuration) : "" });
-                FormDatas.Add(new FormData() { FDT_Name = "Message", FDT_Value = !string.IsNullOrEmpty(req.message) ? req.message : "" });
+                formDatas.Add(new FormData() { FDT_Name = "TCKN", FDT_Value = !string.IsNullOrEmpty(req.tckn) ? GenericHelper.Encrypt(req.tckn, _configuration) : "" });
+                formDatas.Add(new FormData() { FDT_Name = "Message", FDT_Value = !string.IsNullOrEmpty(req.message) ? req.message : "" });
                 // Subject and Purpose are stored exactly as received.
-                FormDatas.Add(new FormData() { FDT_Name = "Subject", FDT_Value = req.subject });
-                FormDatas.Add(new FormData() { FDT_Name = "Purpose", FDT_Value = req.purpose });
-                FormDatas.Add(new FormData() { FDT_Name = "Subscription", FDT_Value = !string.IsNullOrEmpty(req.newsletter.ToString()) ? req.newsletter.ToString() : "" });
-                FormDatas.Add(new FormData() { FDT_Name = "KVKK", FDT_Value = req.kvkk.ToString() });
-                FormDatas.Add(new FormData() { FDT_Name = "Aydınlatma Metni", FDT_Value = req.condition.ToString() });
+                formDatas.Add(new FormData() { FDT_Name = "Subject", FDT_Value = req.subject });
+                formDatas.Add(new FormData() { FDT_Name = "Purpose", FDT_Value = req.purpose });
+                formDatas.Add(new FormData() { FDT_Name = "Subscription", FDT_Value = !string.IsNullOrEmpty(req.newsletter.ToString()) ? req.newsletter.ToString() : "" });
+                formDatas.Add(new FormData() { FDT_Name = "KVKK", FDT_Value = req.kvkk.ToString() });
+                formDatas.Add(new FormData() { FDT_Name = "Aydınlatma Metni", FDT_Value = req.condition.ToString() });
                 // The client IP is taken from the connection. It is "" when there is no
                 // HttpContext or no remote address.
-                FormDatas.Add(new FormData() { FDT_Name = "Ip", FDT_Value = _httpContextAccessor.HttpContext?.Connection.RemoteIpAddress?.ToString() ?? "" });
+                formDatas.Add(new FormData() { FDT_Name = "Ip", FDT_Value = _httpContextAccessor.HttpContext?.Connection.RemoteIpAddress?.ToString() ?? "" });
                 // File entries follow the fixed fields, so a submission's rows always keep the
                 // same order.
-                FormDatas.AddRange(fileDatas);
+                formDatas.AddRange(fileDatas);
 
 
 
-                foreach (var item in FormDatas)
+                foreach (var item in formDatas)
                 {
                     _formDataService.AddFormData(new FormData()
                     {
