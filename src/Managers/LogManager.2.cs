@@ -59,16 +59,16 @@ namespace Dashboard.Backend.BLL.Managers
             var response = new GenericResponse<object>();
             var formats = new[] { "dd.MM.yyyy", "dd.M.yyyy", "d.MM.yyyy", "d.M.yyyy" };
 
-            if (!DateTime.TryParseExact(date, formats, CultureInfo.InvariantCulture, DateTimeStyles.None, out DateTime _startdate))
-                _startdate = DateTime.Now.AddDays(-90);
+            if (!DateTime.TryParseExact(date, formats, CultureInfo.InvariantCulture, DateTimeStyles.None, out DateTime startDate))
+                startDate = DateTime.Now.AddDays(-90);
 
-            if (!DateTime.TryParseExact(dateEnd, formats, CultureInfo.InvariantCulture, DateTimeStyles.None, out DateTime _endDate))
-                _endDate = DateTime.Now;
+            if (!DateTime.TryParseExact(dateEnd, formats, CultureInfo.InvariantCulture, DateTimeStyles.None, out DateTime endDate))
+                endDate = DateTime.Now;
 
             var filteredData = new List<LogDto>();
             var logs = _logService.GetList(log =>
                 (type == 0 || log.LOG_Type == type) &&
-                log.LOG_Date >= _startdate && log.LOG_Date <= _endDate &&
+                log.LOG_Date >= startDate && log.LOG_Date <= endDate &&
                 (pcomid == 0 || log.LOG_Value.Contains(pcomid.ToString())) &&
                 (pageid == 0 || log.LOG_SourceID == pageid) 
             );

@@ -98,17 +98,17 @@ namespace Dashboard.Backend.BLL.Managers
         public async Task<GenericResponse<object>> GetLogsWithFilter(int page, int type, string date, string dateEnd, int itemCount = 30, int pageid = 0, int pcomid = 0)
         {
 
-            DateTime _startdate;
-            DateTime _endDate;
+            DateTime startDate;
+            DateTime endDate;
             var res = new GenericResponse<object>();
 
             // Accepts a one- or two-digit day and month with a four-digit year, dot-separated.
             var localizedDateFormats = new[] { "dd.MM.yyyy", "dd.M.yyyy", "d.MM.yyyy", "d.M.yyyy" };
-            if (!DateTime.TryParseExact(date, localizedDateFormats, CultureInfo.InvariantCulture, DateTimeStyles.None, out _startdate))
-                _startdate = DateTime.Now.AddDays(-90);
+            if (!DateTime.TryParseExact(date, localizedDateFormats, CultureInfo.InvariantCulture, DateTimeStyles.None, out startDate))
+                startDate = DateTime.Now.AddDays(-90);
 
-            if (!DateTime.TryParseExact(dateEnd, localizedDateFormats, CultureInfo.InvariantCulture, DateTimeStyles.None, out _endDate))
-                _endDate = DateTime.Now;
+            if (!DateTime.TryParseExact(dateEnd, localizedDateFormats, CultureInfo.InvariantCulture, DateTimeStyles.None, out endDate))
+                endDate = DateTime.Now;
 
             // Converted once, outside the expression. The filter then matches it as a substring of
             // LOG_Value, so 12 also matches a value containing "112".
@@ -116,8 +116,8 @@ namespace Dashboard.Backend.BLL.Managers
             var (result, totalCount) = await _logService.GetPagedListAsync(
                 filter: log =>
                     (type == 0 || log.LOG_Type == type) &&
-                    log.LOG_Date >= _startdate &&
-                    log.LOG_Date <= _endDate &&
+                    log.LOG_Date >= startDate &&
+                    log.LOG_Date <= endDate &&
                     (pcomid == 0 || log.LOG_Value.Contains(pcomidText)) &&
                     (pageid == 0 || log.LOG_SourceID == pageid),
                 page: page,
