@@ -78,9 +78,9 @@ public class ProdManager : IProdService
             remember = "",
         }), Encoding.UTF8, "application/json");
 
-        using (var httpClient2 = _clientFactory.CreateClient("HttpClientWithSSLUntrusted"))
+        using (var loginClient = _clientFactory.CreateClient("HttpClientWithSSLUntrusted"))
         {
-            LoginResponse data = JsonConvert.DeserializeObject<LoginResponse>(httpClient2.PostAsync(nextServer + "/auth/sync-login", content).Result.Content.ReadAsStringAsync().Result);
+            LoginResponse data = JsonConvert.DeserializeObject<LoginResponse>(loginClient.PostAsync(nextServer + "/auth/sync-login", content).Result.Content.ReadAsStringAsync().Result);
             userToken = data.Data.Token;
         }
 
@@ -121,9 +121,9 @@ public class ProdManager : IProdService
             password = settings.NextCmsPassword,
             remember = "",
         }), Encoding.UTF8, "application/json");
-        using (var httpClient2 = _clientFactory.CreateClient("HttpClientWithSSLUntrusted"))
+        using (var loginClient = _clientFactory.CreateClient("HttpClientWithSSLUntrusted"))
         {
-            LoginResponse data = JsonConvert.DeserializeObject<LoginResponse>(httpClient2.PostAsync(nextServer + "/auth/sync-login", content).Result.Content.ReadAsStringAsync().Result);
+            LoginResponse data = JsonConvert.DeserializeObject<LoginResponse>(loginClient.PostAsync(nextServer + "/auth/sync-login", content).Result.Content.ReadAsStringAsync().Result);
 
             userToken = data.Data.Token;
         }
@@ -133,8 +133,8 @@ public class ProdManager : IProdService
             {
                 httpClient.DefaultRequestHeaders.Authorization = AuthHeaderHelper.Bearer(userToken);
                 httpClient.BaseAddress = new Uri(serviceUrl);
-                var content1 = new StringContent(JsonConvert.SerializeObject(request), Encoding.UTF8, "application/json");
-                result = httpClient.PostAsync(serviceUrl, content1).Result.Content.ReadAsStringAsync().Result;
+                var requestContent = new StringContent(JsonConvert.SerializeObject(request), Encoding.UTF8, "application/json");
+                result = httpClient.PostAsync(serviceUrl, requestContent).Result.Content.ReadAsStringAsync().Result;
             }
         }
         return result;
@@ -160,9 +160,9 @@ public class ProdManager : IProdService
             remember = "",
         }), Encoding.UTF8, "application/json");
 
-        using (var httpClient2 = _clientFactory.CreateClient("HttpClientWithSSLUntrusted"))
+        using (var loginClient = _clientFactory.CreateClient("HttpClientWithSSLUntrusted"))
         {
-            LoginResponse data = JsonConvert.DeserializeObject<LoginResponse>(httpClient2.PostAsync(nextServer + "/auth/sync-login", content).Result.Content.ReadAsStringAsync().Result);
+            LoginResponse data = JsonConvert.DeserializeObject<LoginResponse>(loginClient.PostAsync(nextServer + "/auth/sync-login", content).Result.Content.ReadAsStringAsync().Result);
             userToken = data.Data.Token;
         }
 
