@@ -31,7 +31,7 @@ namespace Dashboard.Backend.BLL.Managers
         public GenericResponse<GoogleCaptchaResponse> Control(string gresponse)
         {
             var res = new GenericResponse<GoogleCaptchaResponse>();
-            var proxySecure = _configuration.GetSection("Proxy").Get<ProxySetting>();
+            var proxySettings = _configuration.GetSection("Proxy").Get<ProxySetting>();
             var captchaSettings = _configuration.GetSection("GoogleCaptcha").Get<GoogleCaptchaSetting>();
 
             // With Check false, no request is sent and success is true.
@@ -48,22 +48,22 @@ namespace Dashboard.Backend.BLL.Managers
                 // A proxy is used only when both host and port are set, and credentials are added
                 // only when both username and password are set. The proxy address always uses the
                 // http scheme.
-                if (proxySecure != null && !string.IsNullOrEmpty(proxySecure.Host) && !string.IsNullOrEmpty(proxySecure.Port))
+                if (proxySettings != null && !string.IsNullOrEmpty(proxySettings.Host) && !string.IsNullOrEmpty(proxySettings.Port))
                 {
 
-                    var wp = new WebProxy
+                    var proxy = new WebProxy
                     {
-                        Address = new Uri($"http://{proxySecure.Host}:{proxySecure.Port}"),
+                        Address = new Uri($"http://{proxySettings.Host}:{proxySettings.Port}"),
                         BypassProxyOnLocal = false,
                         UseDefaultCredentials = false
                     };
 
-                    if (!string.IsNullOrEmpty(proxySecure.Username) && !string.IsNullOrEmpty(proxySecure.Password))
+                    if (!string.IsNullOrEmpty(proxySettings.Username) && !string.IsNullOrEmpty(proxySettings.Password))
                     {
-                        wp.Credentials = new NetworkCredential(proxySecure.Username, proxySecure.Password);
+                        proxy.Credentials = new NetworkCredential(proxySettings.Username, proxySettings.Password);
                     }
 
-                    httpClientHandler.Proxy = wp;
+                    httpClientHandler.Proxy = proxy;
                 }
 
                 // Passing true hands ownership of the handler to this client, and disposing the
@@ -88,9 +88,9 @@ namespace Dashboard.Backend.BLL.Managers
                     // block still disposes the form content.
                     var jsonResult = client.PostAsync(string.IsNullOrEmpty(captchaSettings.VerifyUrl) ? RecaptchaVerifyUrl : captchaSettings.VerifyUrl, content).Result.Content.ReadAsStringAsync().Result;
 
-                    if (!string.IsNullOrWhiteSpace(jsonResult.ToString()))
+                    if (!string.IsNullOrWhiteSpace(jsonResult))
                     {
-                        res.data = JsonConvert.DeserializeObject<GoogleCaptchaResponse>(jsonResult.ToString());
+                        res.data = JsonConvert.DeserializeObject<GoogleCaptchaResponse>(jsonResult);
                     }
 
                     // An empty body, or a reply whose Success is false, leaves success false. Data
