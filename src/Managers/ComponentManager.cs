@@ -405,7 +405,7 @@ namespace Dashboard.Backend.BLL.Managers
                 return response;
             }
 
-            bool OrderChanged = false;
+            bool orderChanged = false;
 
             var getComponentFromDatabase = _componentService.GetById(viewModel.ComponentDto.Id);
 
@@ -426,16 +426,16 @@ namespace Dashboard.Backend.BLL.Managers
                 if (viewModel.ComponentDto.Order != getComponentFromDatabase.Data.COM_Order)
                 {
                     getComponentFromDatabase.Data.COM_Order = viewModel.ComponentDto.Order;
-                    OrderChanged = true;
+                    orderChanged = true;
                 }
                 // Properties are always overwritten; a null in the request clears the stored JSON.
                 getComponentFromDatabase.Data.COM_Properties = viewModel.ComponentDto.Properties != null ? JsonConvert.SerializeObject(viewModel.ComponentDto.Properties) : null;
 
-                var component = _componentService.Update(getComponentFromDatabase.Data);
+                var updateResult = _componentService.Update(getComponentFromDatabase.Data);
 
                 var newComp = _mapper.Map<Component, ComponentDto>(getComponentFromDatabase.Data);
 
-                if (OrderChanged)
+                if (orderChanged)
                 {
                     // This runs before the update result is checked, so placements are reordered
                     // even when the component update fails. COM_Order.Value throws if the new
@@ -443,7 +443,7 @@ namespace Dashboard.Backend.BLL.Managers
                     EditOldPcomOrder(getComponentFromDatabase.Data.COM_ID, getComponentFromDatabase.Data.COM_Order.Value);
                 }
 
-                if (component.Success)
+                if (updateResult.Success)
                 {
                     _logService.AddLog(userid.ToString(), "COM_COMPONENT", "EDIT", getComponentFromDatabase.Data.COM_ID, true, Dashboard.Backend.DAL.Enums.Enums.LogType.Backend, GenericHelper.GetIPAddress(httpRequest), oldComp, newComp);
 
@@ -559,15 +559,15 @@ namespace Dashboard.Backend.BLL.Managers
             viewModel.Component.COM_ParentID = parentid;
             viewModel.Component.COM_Order = item.COM_Order;
 
-            var addFeature = _componentService.Add(viewModel.Component);
+            var addResult = _componentService.Add(viewModel.Component);
 
             if (viewModel.Component != null)
             {
                 if (viewModel.Components?.Count() > 0)
                 {
-                    foreach (var itemC in viewModel.Components)
+                    foreach (var childComponent in viewModel.Components)
                     {
-                        Duplicate(itemC, viewModel.Component.COM_ID, false);
+                        Duplicate(childComponent, viewModel.Component.COM_ID, false);
                     }
                 }
             }
@@ -575,7 +575,7 @@ namespace Dashboard.Backend.BLL.Managers
 
             // Success reflects only this component's insert; failures among its descendants are
             // ignored.
-            response.success = addFeature.Success;
+            response.success = addResult.Success;
 
             return response;
         }
