@@ -178,14 +178,14 @@ public class ApiKeyManager : IApiKeyManager
 
         // The loaded entity is modified in place, so no old-value snapshot is left for the log,
         // which records only the new value.
-        var oldValue = getResponse.Data;
+        var apiKey = getResponse.Data;
 
         // Null fields keep their stored values, so this update cannot clear a name or an expiry.
-        oldValue.API_Name = dto.Name ?? oldValue.API_Name;
-        oldValue.API_Status = dto.Status ?? oldValue.API_Status;
-        oldValue.API_ExpiresAt = dto.ExpiresAt ?? oldValue.API_ExpiresAt;
+        apiKey.API_Name = dto.Name ?? apiKey.API_Name;
+        apiKey.API_Status = dto.Status ?? apiKey.API_Status;
+        apiKey.API_ExpiresAt = dto.ExpiresAt ?? apiKey.API_ExpiresAt;
 
-        var updateResponse = await _apiKeyService.Update(oldValue);
+        var updateResponse = await _apiKeyService.Update(apiKey);
         if (!updateResponse.Success)
         {
             res.message = updateResponse.Message;
@@ -198,7 +198,7 @@ public class ApiKeyManager : IApiKeyManager
                 requestUserId.ToString(),
                 "API_APIKEY",
                 "EDIT",
-                oldValue.API_ID,
+                apiKey.API_ID,
                 true,
                 Dashboard.Backend.DAL.Enums.Enums.LogType.ApiKey,
                 BLL.Helpers.GenericHelper.GetIPAddress(httpRequest),
@@ -270,7 +270,7 @@ public class ApiKeyManager : IApiKeyManager
         }
 
         // DB'deki claim id'leri ApiKeyPermission enum ile eşleştir
-        var userPermissionTuples = apiKeyClaimIds.Data
+        var keyPermissions = apiKeyClaimIds.Data
             .Where(id => Enum.IsDefined(typeof(Dashboard.Backend.DAL.Enums.Enums.ApiKeyPermission), id))
             .Select(id => (Dashboard.Backend.DAL.Enums.Enums.ApiKeyPermission)id)
             .Distinct()
@@ -282,7 +282,7 @@ public class ApiKeyManager : IApiKeyManager
             .ToList();
 
         res.success = true;
-        res.data = userPermissionTuples;
+        res.data = keyPermissions;
         return res;
     }
 
