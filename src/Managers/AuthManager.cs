@@ -603,18 +603,18 @@ namespace Dashboard.Backend.BLL.Managers
             // from another become [4, 7, 9].
             userRolePermissions = userRolePermissions.DistinctBy(t => t.ROLE_PermissionId).ToList();
 
-            var myData = new UserDto(user, userRolePermissions);
+            var userDto = new UserDto(user, userRolePermissions);
 
             // Claims are assigned only when the user has at least one; otherwise the value UserDto
             // set stays.
             if (userClaims.Any())
             {
-                myData.Claims = userClaims;
+                userDto.Claims = userClaims;
             }
 
             result.success = true;
 
-            result.data = myData;
+            result.data = userDto;
 
             return result;
         }
