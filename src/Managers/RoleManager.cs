@@ -181,7 +181,7 @@ namespace Dashboard.Backend.BLL.Managers
                     _rolePermissionService.ClearRolePermissions(roleId);
                     // The logged copy is built from the list fetched before clearing, so the entry
                     // records what was removed.
-                    List<RolePermission>? rolePermission = JsonConvert.DeserializeObject<List<RolePermission>>(JsonConvert.SerializeObject(permissionResult.Data));
+                    List<RolePermission>? rolePermissions = JsonConvert.DeserializeObject<List<RolePermission>>(JsonConvert.SerializeObject(permissionResult.Data));
                     _logService.AddLog(userId.ToString(),
                                                           "ROLE_PERMISSION",
                                                           "DELETE",
@@ -189,7 +189,7 @@ namespace Dashboard.Backend.BLL.Managers
                                                           true,
                                                           LogType.Role,
                                                           GenericHelper.GetIPAddress(httpRequest),
-                                                          rolePermission,
+                                                          rolePermissions,
                                                           null);
                 }
                 catch
