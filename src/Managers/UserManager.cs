@@ -529,9 +529,9 @@ namespace Dashboard.Backend.BLL.Managers
 
             var claims = _userService.GetClaims(user);
             var pages = _userService.GetAllowedPages(user);
-            var permission = _userService.GetPermissions(user);
+            var permissions = _userService.GetPermissions(user);
 
-            var accessToken = _tokenHelper.CreateToken(user, claims, permission, pages);
+            var accessToken = _tokenHelper.CreateToken(user, claims, permissions, pages);
 
             // 64 random bytes encode to an 88-character Base64 string. The caller gets the raw
             // value and only its hash is persisted.
