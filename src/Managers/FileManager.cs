@@ -480,13 +480,13 @@ namespace Dashboard.Backend.BLL.Managers
                 // start with two backslashes, get backslash separators, and others get forward
                 // slashes.
                 string[] finalUploadPaths = allUploadPath.Split(',');
-                foreach (var singlePath_ in finalUploadPaths)
+                foreach (var singlePath in finalUploadPaths)
                 {
                     string finalPath;
-                    if (!singlePath_.StartsWith("\\\\"))
-                        finalPath = Path.Combine(singlePath_, mainfolder.Data.FLT_ID + "/" + pagefolder.Data.FLT_ID + "/");
+                    if (!singlePath.StartsWith("\\\\"))
+                        finalPath = Path.Combine(singlePath, mainfolder.Data.FLT_ID + "/" + pagefolder.Data.FLT_ID + "/");
                     else
-                        finalPath = Path.Combine(singlePath_, mainfolder.Data.FLT_ID + "\\" + pagefolder.Data.FLT_ID + "\\");
+                        finalPath = Path.Combine(singlePath, mainfolder.Data.FLT_ID + "\\" + pagefolder.Data.FLT_ID + "\\");
 
                     // returnUrl keeps the result of the last successful write. The row is created
                     // if at least one root accepted the file, even when the other roots failed.
@@ -531,11 +531,10 @@ namespace Dashboard.Backend.BLL.Managers
             {
                 string returnUrl = "";
                 string allUploadPath = _configuration["BaseConfig:UploadPath"];
-                // In this branch the variable named pagefolder holds the fixed root (id 2) and
-                // mainfolder holds the menu's own folder. The disk path and link are still built
-                // as root then child.
-                var pagefolder = _fileTypeService.GetById(2);
-                if (pagefolder == null || pagefolder.Data == null)
+                // As in the page branch, mainfolder holds the fixed root (id 2) and pagefolder
+                // holds the menu's own folder. The disk path and link are built as root then child.
+                var mainfolder = _fileTypeService.GetById(2);
+                if (mainfolder == null || mainfolder.Data == null)
                 {
                     FileType folder = new FileType()
                     {
@@ -543,10 +542,10 @@ namespace Dashboard.Backend.BLL.Managers
                         FLT_Name = "Menu Dosyaları",
                     };
                     _fileTypeService.Add(folder);
-                    pagefolder = _fileTypeService.GetById(2);
+                    mainfolder = _fileTypeService.GetById(2);
                 }
-                var mainfolder = _fileTypeService.GetByDataId(pagefolder.Data.FLT_ID, vm.dataID!.Value);
-                if (mainfolder == null || mainfolder.Data == null)
+                var pagefolder = _fileTypeService.GetByDataId(mainfolder.Data.FLT_ID, vm.dataID!.Value);
+                if (pagefolder == null || pagefolder.Data == null)
                 {
                     var menu = _menuService.GetById(vm.dataID!.Value);
                     if (menu?.Data != null)
@@ -555,10 +554,10 @@ namespace Dashboard.Backend.BLL.Managers
                         {
                             FLT_Name = menu.Data.MNU_Title,
                             FLT_DataID = vm.dataID!.Value,
-                            FLT_ParentID = pagefolder.Data.FLT_ID
+                            FLT_ParentID = mainfolder.Data.FLT_ID
                         };
                         _fileTypeService.Add(folder);
-                        mainfolder = _fileTypeService.GetByDataId(pagefolder.Data.FLT_ID, vm.dataID!.Value);
+                        pagefolder = _fileTypeService.GetByDataId(mainfolder.Data.FLT_ID, vm.dataID!.Value);
                     }
                     else
                     {
@@ -571,7 +570,7 @@ namespace Dashboard.Backend.BLL.Managers
                 string targetSlug = ResolveUploadFileName(vm);
                 if (vm.saveName)
                 {
-                    var existingFiles = _fileService.GetListByTypeId(mainfolder.Data.FLT_ID).Data;
+                    var existingFiles = _fileService.GetListByTypeId(pagefolder.Data.FLT_ID).Data;
                     if (existingFiles != null && existingFiles.Any(f => f.FL_Slug == targetSlug))
                     {
                         res.success = false;
@@ -581,13 +580,13 @@ namespace Dashboard.Backend.BLL.Managers
                 }
 
                 string[] finalUploadPaths = allUploadPath.Split(',');
-                foreach (var singlePath_ in finalUploadPaths)
+                foreach (var singlePath in finalUploadPaths)
                 {
                     string finalPath;
-                    if (!singlePath_.StartsWith("\\\\"))
-                        finalPath = Path.Combine(singlePath_, pagefolder.Data.FLT_ID + "/" + mainfolder.Data.FLT_ID + "/");
+                    if (!singlePath.StartsWith("\\\\"))
+                        finalPath = Path.Combine(singlePath, mainfolder.Data.FLT_ID + "/" + pagefolder.Data.FLT_ID + "/");
                     else
-                        finalPath = Path.Combine(singlePath_, pagefolder.Data.FLT_ID + "\\" + mainfolder.Data.FLT_ID + "\\");
+                        finalPath = Path.Combine(singlePath, mainfolder.Data.FLT_ID + "\\" + pagefolder.Data.FLT_ID + "\\");
 
                     var result = await _fileService.UploadFile(vm.postedFile, finalPath, targetSlug);
                     if (result.Success)
@@ -601,11 +600,11 @@ namespace Dashboard.Backend.BLL.Managers
                     var fileDb = new File
                     {
                         FL_Date = DateTime.Now,
-                        FL_Link = "uploads/" + pagefolder.Data.FLT_ID + "/" + mainfolder.Data.FLT_ID + "/" + returnUrl,
+                        FL_Link = "uploads/" + mainfolder.Data.FLT_ID + "/" + pagefolder.Data.FLT_ID + "/" + returnUrl,
                         FL_Name = targetSlug,
                         FL_Slug = returnUrl,
                         FL_Status = 1,
-                        FL_TypeID = mainfolder.Data.FLT_ID
+                        FL_TypeID = pagefolder.Data.FLT_ID
                     };
                     if (_fileService.Add(fileDb).Success)
                     {
@@ -674,13 +673,13 @@ namespace Dashboard.Backend.BLL.Managers
                 }
 
                 string[] finalUploadPaths = allUploadPath.Split(',');
-                foreach (var singlePath_ in finalUploadPaths)
+                foreach (var singlePath in finalUploadPaths)
                 {
                     string finalPath;
-                    if (!singlePath_.StartsWith("\\\\"))
-                        finalPath = Path.Combine(singlePath_, mainfolder.Data.FLT_ID + "/" + pagefolder.Data.FLT_ID + "/");
+                    if (!singlePath.StartsWith("\\\\"))
+                        finalPath = Path.Combine(singlePath, mainfolder.Data.FLT_ID + "/" + pagefolder.Data.FLT_ID + "/");
                     else
-                        finalPath = Path.Combine(singlePath_, mainfolder.Data.FLT_ID + "\\" + pagefolder.Data.FLT_ID + "\\");
+                        finalPath = Path.Combine(singlePath, mainfolder.Data.FLT_ID + "\\" + pagefolder.Data.FLT_ID + "\\");
 
                     var result = await _fileService.UploadFile(vm.postedFile, finalPath, targetSlug);
                     if (result.Success)
@@ -788,18 +787,12 @@ namespace Dashboard.Backend.BLL.Managers
                     string relativePath = FolderPathHelper.ResolveRelativePath(_fileTypeService, folderResult.Data);
                     string[] finalUploadPaths = allUploadPath.Split(',');
 
-                    string localPath = "";
                     foreach (var singlePath in finalUploadPaths)
                     {
                         // Each root is combined with the relative path through
                         // SafePathHelper.Combine. Any exception it throws is handled by the catch
                         // below.
                         string finalDir = SafePathHelper.Combine(singlePath, relativePath);
-                        if (string.IsNullOrEmpty(localPath))
-                        {
-                            localPath = finalDir;
-
-                        }
 
                         // Target directories are created on demand for each root, so a newly
                         // created folder needs no setup on disk before the first upload.
