@@ -5,7 +5,7 @@ using Dashboard.Backend.DAL.Entity;
 namespace Dashboard.Backend.BLL.Repositories
 {
     /// <summary>
-    /// Adds nothing to the generic repository for Menu.
+    /// The generic repository for Menu; MenuRepository.Command.cs adds Command.
     /// </summary>
     public partial class MenuRepository : GenericRepository<Menu, DashboardContext>, IMenuRepository
     {
