@@ -578,12 +578,12 @@ namespace Dashboard.Backend.BLL.Repositories
                         {
                             // Without onlyPage, every container and top-level page component of
                             // the page also gets its own package.
-                            var response2 = CreateRecursiveContainerPackage(input, userId, db);
-                            response2.Add(package.PACK_ID.ToString());
+                            var containerPackIds = CreateRecursiveContainerPackage(input, userId, db);
+                            containerPackIds.Add(package.PACK_ID.ToString());
                             // The ids are sorted as strings, not numbers. For example, "12" comes
                             // before "9".
-                            response2 = response2.OrderBy(x => x).ToList();
-                            var all = string.Join(",", response2);
+                            containerPackIds = containerPackIds.OrderBy(x => x).ToList();
+                            var all = string.Join(",", containerPackIds);
                             response = ServiceResult<object>.Ok("Onaya gönderildi, paket numaraları: " + all, Messages.Success);
                         }
                     }
@@ -691,10 +691,10 @@ namespace Dashboard.Backend.BLL.Repositories
                         }
 
                         // Sayfa onayda olmayan bir bileşen paketlenemez.
-                        var pagePackage = db.PACK_PACKAGE.Any(x => x.PACK_Type == 1
+                        var pageHasPackage = db.PACK_PACKAGE.Any(x => x.PACK_Type == 1
                                             && x.PACK_PageID == pcomData.PCOM_PageID
                                             && x.PACK_Status != -1);
-                        if (!pagePackage)
+                        if (!pageHasPackage)
                         {
                             response = ServiceResult<object>.Fail(Messages.PublishPageNotPackaged, Messages.Error);
                             return response;
@@ -758,9 +758,9 @@ namespace Dashboard.Backend.BLL.Repositories
                         };
                         // Passing onlyContainer as true makes the routine start from this one
                         // container instead of all root containers of the page.
-                        var response2 = CreateRecursiveContainerPackage(newInput, userId, db, containerData.CON_ParentID, true);
-                        response2 = response2.OrderBy(x => x).ToList();
-                        var all = string.Join(",", response2);
+                        var containerPackIds = CreateRecursiveContainerPackage(newInput, userId, db, containerData.CON_ParentID, true);
+                        containerPackIds = containerPackIds.OrderBy(x => x).ToList();
+                        var all = string.Join(",", containerPackIds);
 
                         response = ServiceResult<object>.Ok("Onaya gönderildi, paket numaraları: " + all, Messages.Success);
                     }
@@ -978,9 +978,9 @@ namespace Dashboard.Backend.BLL.Repositories
                         };
                         // Only the children list of the loaded result is used. newPcom keeps the
                         // values copied above.
-                        var nPcom = GetRecursivePcom(pcom.PCOM_ID, newPcom, db);
-                        if (nPcom.subPcoms != null)
-                            newPcom.subPcoms.AddRange(nPcom.subPcoms);
+                        var loadedPcom = GetRecursivePcom(pcom.PCOM_ID, newPcom, db);
+                        if (loadedPcom.subPcoms != null)
+                            newPcom.subPcoms.AddRange(loadedPcom.subPcoms);
 
                         var pcomPackage = new Package
                         {
@@ -994,8 +994,8 @@ namespace Dashboard.Backend.BLL.Repositories
                             PACK_PageID = input.id,
                             PACK_ContainerID = container.Id
                         };
-                        Entities.Dtos.PPcom.PcomModel n = new(newPcom);
-                        pcomPackage.PACK_Object = JsonConvert.SerializeObject(n);
+                        Entities.Dtos.PPcom.PcomModel pcomModel = new(newPcom);
+                        pcomPackage.PACK_Object = JsonConvert.SerializeObject(pcomModel);
                         db.PACK_PACKAGE.Add(pcomPackage);
                         db.SaveChanges();
                         all.Add(pcomPackage.PACK_ID.ToString());
