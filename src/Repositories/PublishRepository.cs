@@ -277,8 +277,7 @@ namespace Dashboard.Backend.BLL.Repositories
             var response = new ServiceResult<Container>();
             try
             {
-                var pcoms = GetRecursiveContainer(id, new Container());
-                response = ServiceResult<Container>.Ok(pcoms, Messages.Success);
+                response = ServiceResult<Container>.Ok(GetRecursiveContainer(id, new Container()), Messages.Success);
             }
             catch (Exception ex)
             {
@@ -563,8 +562,7 @@ namespace Dashboard.Backend.BLL.Repositories
 
                         var pageType = this._pageTypeRepository.Get(x => x.PGT_ID == pageData.PAG_TypeID);
 
-                        var obj = JsonConvert.SerializeObject(new Entities.Dtos.PPage.PageModel(pageData, pageType));
-                        package.PACK_Object = obj;
+                        package.PACK_Object = JsonConvert.SerializeObject(new Entities.Dtos.PPage.PageModel(pageData, pageType));
                         db.PACK_PACKAGE.Add(package);
                         // Saved on its own before the container packages are created. If a later
                         // step throws, this page package stays stored, because the calls share no
@@ -601,8 +599,7 @@ namespace Dashboard.Backend.BLL.Repositories
                         // The menu snapshot also carries the full menu list, not just the chosen
                         // menu.
                         var menuList = this._menuRepository.GetList(null).ToList();
-                        var obj = JsonConvert.SerializeObject(new Entities.Dtos.PMenu.MenuModel(menuData, menuList));
-                        package.PACK_Object = obj;
+                        package.PACK_Object = JsonConvert.SerializeObject(new Entities.Dtos.PMenu.MenuModel(menuData, menuList));
                         db.PACK_PACKAGE.Add(package);
                         await db.SaveChangesAsync();
                         response = ServiceResult<object>.Ok("Onaya gönderildi, paket no: " + package.PACK_ID, Messages.Success);
@@ -646,8 +643,7 @@ namespace Dashboard.Backend.BLL.Repositories
                             typeChain = typeChain
                         };
 
-                        var obj = JsonConvert.SerializeObject(fileDetail);
-                        package.PACK_Object = obj;
+                        package.PACK_Object = JsonConvert.SerializeObject(fileDetail);
                         db.PACK_PACKAGE.Add(package);
                         await db.SaveChangesAsync();
                         response = ServiceResult<object>.Ok("Onaya gönderildi, paket no: " + package.PACK_ID, Messages.Success);
@@ -663,7 +659,7 @@ namespace Dashboard.Backend.BLL.Repositories
                             return response;
                         }
 
-                        var obj = JsonConvert.SerializeObject(new SettingModel
+                        package.PACK_Object = JsonConvert.SerializeObject(new SettingModel
                         {
                             id = settingData.SET_ID,
                             name = settingData.SET_Name,
@@ -672,7 +668,6 @@ namespace Dashboard.Backend.BLL.Repositories
                             value = settingData.SET_Value,
                             parentId = settingData.SET_ParentID
                         });
-                        package.PACK_Object = obj;
                         db.PACK_PACKAGE.Add(package);
                         await db.SaveChangesAsync();
                         response = ServiceResult<object>.Ok("Onaya gönderildi, paket no: " + package.PACK_ID, Messages.Success);
@@ -731,8 +726,7 @@ namespace Dashboard.Backend.BLL.Repositories
                             pcomData.subPcoms.AddRange(pcom.subPcoms ?? new List<PageComponent>());
                         }
 
-                        var obj = JsonConvert.SerializeObject(new PcomModel(pcomData));
-                        package.PACK_Object = obj;
+                        package.PACK_Object = JsonConvert.SerializeObject(new PcomModel(pcomData));
                         db.PACK_PACKAGE.Add(package);
                         await db.SaveChangesAsync();
                         response = ServiceResult<object>.Ok("Onaya gönderildi, paket no: " + package.PACK_ID, Messages.Success);
@@ -1289,9 +1283,7 @@ namespace Dashboard.Backend.BLL.Repositories
             var response = new ServiceResult<Container>();
             try
             {
-                var pcoms = GetRecursiveContainer(id, new Container());
-
-                response = ServiceResult<Container>.Ok(pcoms, Messages.Success);
+                response = ServiceResult<Container>.Ok(GetRecursiveContainer(id, new Container()), Messages.Success);
             }
             catch (Exception ex)
             {
