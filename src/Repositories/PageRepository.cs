@@ -17,15 +17,13 @@ namespace Dashboard.Backend.BLL.Repositories
                 // Each page is loaded with its parent and the full sub-page, component and
                 // component type chain, and navigation properties not included stay unloaded after
                 // disposal.
-                var lst = db.PAG_PAGE
+                return db.PAG_PAGE
                             .Include(x => x.ParentPage)
                             .Include(x => x.PageSubList)
                             .ThenInclude(x => x.PcomList)
                                 .ThenInclude(x => x.PComponent)
                                     .ThenInclude(x => x.ComponentType)
                             .ToList();
-
-                return lst;
             }
         }
         public Page GetPageWithParentAndChilds(int id)
@@ -58,8 +56,7 @@ namespace Dashboard.Backend.BLL.Repositories
                 // Filter and projection are expression trees translated to SQL, so they may only
                 // use members EF Core can translate; the list is materialised before the context
                 // is disposed.
-                var lst = db.PAG_PAGE.Where(filter).Select(props).ToList();
-                return lst;
+                return db.PAG_PAGE.Where(filter).Select(props).ToList();
             }
         }
         public T GetWithType<T>(Expression<Func<Page, bool>> filter, Expression<Func<Page, T>> selector)
@@ -68,8 +65,7 @@ namespace Dashboard.Backend.BLL.Repositories
             {
                 // FirstOrDefault yields default(T) when no page matches, so reference results come
                 // back null despite the non-null return type.
-                var lst = db.PAG_PAGE.Where(filter).Select(selector).FirstOrDefault();
-                return lst!;
+                return db.PAG_PAGE.Where(filter).Select(selector).FirstOrDefault()!;
             }
         }
         #endregion
