@@ -277,8 +277,7 @@ namespace Dashboard.Backend.BLL.Repositories
             var response = new ServiceResult<Container>();
             try
             {
-                var pcoms = GetRecursiveContainer(id, new Container());
-                response = ServiceResult<Container>.Ok(pcoms, Messages.Success);
+                response = ServiceResult<Container>.Ok(GetRecursiveContainer(id, new Container()), Messages.Success);
             }
             catch (Exception ex)
             {
@@ -563,8 +562,7 @@ namespace Dashboard.Backend.BLL.Repositories
 
                         var pageType = this._pageTypeRepository.Get(x => x.PGT_ID == pageData.PAG_TypeID);
 
-                        var obj = JsonConvert.SerializeObject(new Entities.Dtos.PPage.PageModel(pageData, pageType));
-                        package.PACK_Object = obj;
+                        package.PACK_Object = JsonConvert.SerializeObject(new Entities.Dtos.PPage.PageModel(pageData, pageType));
                         db.PACK_PACKAGE.Add(package);
                         // Saved on its own before the container packages are created. If a later
                         // step throws, this page package stays stored, because the calls share no
@@ -578,12 +576,12 @@ namespace Dashboard.Backend.BLL.Repositories
                         {
                             // Without onlyPage, every container and top-level page component of
                             // the page also gets its own package.
-                            var response2 = CreateRecursiveContainerPackage(input, userId, db);
-                            response2.Add(package.PACK_ID.ToString());
+                            var containerPackIds = CreateRecursiveContainerPackage(input, userId, db);
+                            containerPackIds.Add(package.PACK_ID.ToString());
                             // The ids are sorted as strings, not numbers. For example, "12" comes
                             // before "9".
-                            response2 = response2.OrderBy(x => x).ToList();
-                            var all = string.Join(",", response2);
+                            containerPackIds = containerPackIds.OrderBy(x => x).ToList();
+                            var all = string.Join(",", containerPackIds);
                             response = ServiceResult<object>.Ok("Onaya gönderildi, paket numaraları: " + all, Messages.Success);
                         }
                     }
@@ -601,8 +599,7 @@ namespace Dashboard.Backend.BLL.Repositories
                         // The menu snapshot also carries the full menu list, not just the chosen
                         // menu.
                         var menuList = this._menuRepository.GetList(null).ToList();
-                        var obj = JsonConvert.SerializeObject(new Entities.Dtos.PMenu.MenuModel(menuData, menuList));
-                        package.PACK_Object = obj;
+                        package.PACK_Object = JsonConvert.SerializeObject(new Entities.Dtos.PMenu.MenuModel(menuData, menuList));
                         db.PACK_PACKAGE.Add(package);
                         await db.SaveChangesAsync();
                         response = ServiceResult<object>.Ok("Onaya gönderildi, paket no: " + package.PACK_ID, Messages.Success);
@@ -646,8 +643,7 @@ namespace Dashboard.Backend.BLL.Repositories
                             typeChain = typeChain
                         };
 
-                        var obj = JsonConvert.SerializeObject(fileDetail);
-                        package.PACK_Object = obj;
+                        package.PACK_Object = JsonConvert.SerializeObject(fileDetail);
                         db.PACK_PACKAGE.Add(package);
                         await db.SaveChangesAsync();
                         response = ServiceResult<object>.Ok("Onaya gönderildi, paket no: " + package.PACK_ID, Messages.Success);
@@ -663,7 +659,7 @@ namespace Dashboard.Backend.BLL.Repositories
                             return response;
                         }
 
-                        var obj = JsonConvert.SerializeObject(new SettingModel
+                        package.PACK_Object = JsonConvert.SerializeObject(new SettingModel
                         {
                             id = settingData.SET_ID,
                             name = settingData.SET_Name,
@@ -672,7 +668,6 @@ namespace Dashboard.Backend.BLL.Repositories
                             value = settingData.SET_Value,
                             parentId = settingData.SET_ParentID
                         });
-                        package.PACK_Object = obj;
                         db.PACK_PACKAGE.Add(package);
                         await db.SaveChangesAsync();
                         response = ServiceResult<object>.Ok("Onaya gönderildi, paket no: " + package.PACK_ID, Messages.Success);
@@ -691,10 +686,10 @@ namespace Dashboard.Backend.BLL.Repositories
                         }
 
                         // Sayfa onayda olmayan bir bileşen paketlenemez.
-                        var pagePackage = db.PACK_PACKAGE.Any(x => x.PACK_Type == 1
+                        var pageHasPackage = db.PACK_PACKAGE.Any(x => x.PACK_Type == 1
                                             && x.PACK_PageID == pcomData.PCOM_PageID
                                             && x.PACK_Status != -1);
-                        if (!pagePackage)
+                        if (!pageHasPackage)
                         {
                             response = ServiceResult<object>.Fail(Messages.PublishPageNotPackaged, Messages.Error);
                             return response;
@@ -731,8 +726,7 @@ namespace Dashboard.Backend.BLL.Repositories
                             pcomData.subPcoms.AddRange(pcom.subPcoms ?? new List<PageComponent>());
                         }
 
-                        var obj = JsonConvert.SerializeObject(new PcomModel(pcomData));
-                        package.PACK_Object = obj;
+                        package.PACK_Object = JsonConvert.SerializeObject(new PcomModel(pcomData));
                         db.PACK_PACKAGE.Add(package);
                         await db.SaveChangesAsync();
                         response = ServiceResult<object>.Ok("Onaya gönderildi, paket no: " + package.PACK_ID, Messages.Success);
@@ -758,9 +752,9 @@ namespace Dashboard.Backend.BLL.Repositories
                         };
                         // Passing onlyContainer as true makes the routine start from this one
                         // container instead of all root containers of the page.
-                        var response2 = CreateRecursiveContainerPackage(newInput, userId, db, containerData.CON_ParentID, true);
-                        response2 = response2.OrderBy(x => x).ToList();
-                        var all = string.Join(",", response2);
+                        var containerPackIds = CreateRecursiveContainerPackage(newInput, userId, db, containerData.CON_ParentID, true);
+                        containerPackIds = containerPackIds.OrderBy(x => x).ToList();
+                        var all = string.Join(",", containerPackIds);
 
                         response = ServiceResult<object>.Ok("Onaya gönderildi, paket numaraları: " + all, Messages.Success);
                     }
@@ -978,9 +972,9 @@ namespace Dashboard.Backend.BLL.Repositories
                         };
                         // Only the children list of the loaded result is used. newPcom keeps the
                         // values copied above.
-                        var nPcom = GetRecursivePcom(pcom.PCOM_ID, newPcom, db);
-                        if (nPcom.subPcoms != null)
-                            newPcom.subPcoms.AddRange(nPcom.subPcoms);
+                        var loadedPcom = GetRecursivePcom(pcom.PCOM_ID, newPcom, db);
+                        if (loadedPcom.subPcoms != null)
+                            newPcom.subPcoms.AddRange(loadedPcom.subPcoms);
 
                         var pcomPackage = new Package
                         {
@@ -994,8 +988,8 @@ namespace Dashboard.Backend.BLL.Repositories
                             PACK_PageID = input.id,
                             PACK_ContainerID = container.Id
                         };
-                        Entities.Dtos.PPcom.PcomModel n = new(newPcom);
-                        pcomPackage.PACK_Object = JsonConvert.SerializeObject(n);
+                        Entities.Dtos.PPcom.PcomModel pcomModel = new(newPcom);
+                        pcomPackage.PACK_Object = JsonConvert.SerializeObject(pcomModel);
                         db.PACK_PACKAGE.Add(pcomPackage);
                         db.SaveChanges();
                         all.Add(pcomPackage.PACK_ID.ToString());
@@ -1289,9 +1283,7 @@ namespace Dashboard.Backend.BLL.Repositories
             var response = new ServiceResult<Container>();
             try
             {
-                var pcoms = GetRecursiveContainer(id, new Container());
-
-                response = ServiceResult<Container>.Ok(pcoms, Messages.Success);
+                response = ServiceResult<Container>.Ok(GetRecursiveContainer(id, new Container()), Messages.Success);
             }
             catch (Exception ex)
             {
