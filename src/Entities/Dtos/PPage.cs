@@ -324,7 +324,7 @@ namespace Entities.Dtos
                     this.cssClass = this.cssClass.Replace("'", "''");
                 }
                 this.hasSubpage = type.PGT_HasSubPage;
-                this.status = Int32.Parse(type.PGT_Status.ToString());
+                this.status = type.PGT_Status;
             }
 
             public int id { get; set; }

@@ -20,12 +20,12 @@ namespace Entities.Dtos
 
             public PcomModel(PageComponent model)
             {
-                this.id = int.Parse(model.PCOM_ID.ToString());
-                this.pageId = int.Parse(model.PCOM_PageID.ToString());
-                this.componentId = int.Parse(model.PCOM_ComponentID.ToString());
+                this.id = model.PCOM_ID;
+                this.pageId = model.PCOM_PageID;
+                this.componentId = model.PCOM_ComponentID;
                 if (model.PCOM_ContainerID.HasValue)
                 {
-                    this.containerId = int.Parse(model.PCOM_ContainerID.ToString());
+                    this.containerId = model.PCOM_ContainerID.Value;
                 }
                 this.createDate = model.PCOM_CreateDate.Value.ToString("yyyy-MM-dd HH:mm:ss");
                 this.order = int.Parse(model.PCOM_Order.ToString());
@@ -34,7 +34,7 @@ namespace Entities.Dtos
                 {
                     this.name = this.name.Replace("'", "''");
                 }
-                this.status = int.Parse(model.PCOM_Status.ToString());
+                this.status = model.PCOM_Status;
                 this.parentId = model.PCOM_ParentID;
                 this.value = model.PCOM_Value;
                 if (!string.IsNullOrEmpty(this.value) && this.value.Contains("'"))

@@ -120,17 +120,15 @@ namespace Dashboard.Backend.BLL.DTO.Request.Publish
             public PContainerModel(DAL.Entity.Container model)
             {
 
-                // The parse round trips turn the entity values into int; a value outside int range
-                // throws.
-                this.Id = int.Parse(model.CON_ID.ToString());
-                this.PageId = int.Parse(model.CON_PageID.ToString());
+                this.Id = model.CON_ID;
+                this.PageId = model.CON_PageID;
                 // ISO-like pattern so the generated CAST to DateTime reads the value the same way
                 // under any culture.
                 this.CreateDate = model.CON_CreateDate.ToString("yyyy-MM-dd HH:mm:ss");
-                this.Order = int.Parse(model.CON_Order.ToString());
+                this.Order = model.CON_Order;
                 this.Name = model.CON_Name;
                 this.Slug = model.CON_Slug;
-                this.Status = int.Parse(model.CON_Status.ToString());
+                this.Status = model.CON_Status;
                 this.ParentID = model.CON_ParentID;
                 this.CSS = model.CON_CSS;
                 this.SubContainers = new List<ContainerDto>();
