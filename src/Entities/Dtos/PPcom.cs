@@ -1,4 +1,5 @@
 using Dashboard.Backend.DAL.Entity;
+using Dashboard.Backend.DAL.Enums;
 using static Entities.Dtos.PPcom;
 using Newtonsoft.Json;
 using Microsoft.EntityFrameworkCore;
@@ -63,9 +64,8 @@ namespace Entities.Dtos
                 if (model.subPcoms != null)
                 {
                     {
-                        var q = model.subPcoms;
-                        var q1 = q?.Where(t => t.PCOM_Status == 1).ToList();
-                        foreach (var item in q1)
+                        var activeSubPcoms = model.subPcoms.Where(t => t.PCOM_Status == (int)Enums.Status.Active).ToList();
+                        foreach (var item in activeSubPcoms)
                         {
                             this.subPcomModels.Add(new PcomModel(item));
                         }
