@@ -23,8 +23,7 @@ namespace Entities.Dtos
             public SqlScript UpdateOrderQuery()
             {
                 var sql = new SqlScript();
-                var q = this.items ?? new List<PPageOrder.PageOrderItem>();
-                foreach (var item in q)
+                foreach (var item in this.items ?? new List<PPageOrder.PageOrderItem>())
                 {
                     if (parentId.HasValue)
                     {
