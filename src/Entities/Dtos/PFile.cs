@@ -158,10 +158,10 @@ namespace Entities.Dtos
                     file.link = FileDownloader.FileDownloadForPublishAsync(file.link, _config, _proxy, _servers).GetAwaiter().GetResult();
                 }
 
-                var duration = ParsePackageDate(file.date);
+                var parsedDate = ParsePackageDate(file.date);
                 // An empty or unreadable date falls back to the current local time, so the script
                 // still gets built.
-                var packageDate = duration.HasValue ? duration.GetValueOrDefault() : DateTime.Now;
+                var packageDate = parsedDate.HasValue ? parsedDate.GetValueOrDefault() : DateTime.Now;
                 // Invariant culture keeps the yyyy-MM-dd HH:mm:ss shape that CONVERT style 120
                 // reads, whatever the process culture.
                 var flDate = packageDate.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
