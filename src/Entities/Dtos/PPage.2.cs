@@ -48,9 +48,9 @@ namespace Entities.Dtos
                 typeModel = new PageTypeModel();
             }
 
-            public PageModel(DAL.Entity.Page page,DAL.Entity.PageType pageTypeModel)
+            public PageModel(DAL.Entity.Page page,DAL.Entity.PageType pageType)
             {
-                typeModel = new PageTypeModel(pageTypeModel);
+                typeModel = new PageTypeModel(pageType);
 
                 id = page.PAG_ID;
                 typeId = page.PAG_TypeID.Value;

@@ -16,9 +16,9 @@ namespace Entities.Dtos
                 this.typeModel = new PageTypeModel();
             }
 
-            public PageModel(Page page, PageType pageTypeModel)
+            public PageModel(Page page, PageType pageType)
             {
-                this.typeModel = new PageTypeModel(pageTypeModel);
+                this.typeModel = new PageTypeModel(pageType);
 
                 this.id = page.PAG_ID;
                 this.typeId = page.PAG_TypeID.Value;
