@@ -32,8 +32,6 @@ public class PageInfo
     /// </summary>
     public PageInfo(Page page, string uiDomain, IPageService pageService, bool forSearch = false)
     {
-        var UI_DOMAIN = uiDomain;
-
         this.id             = page.PAG_ID;
         this.url            = pageService.GetFullUrlForPage(page);
         // Equals is called on the slug itself, so a page with a null slug throws here before any
@@ -74,8 +72,8 @@ public class PageInfo
         if (this.url != "landing" && this.url.Contains("landing"))
         {
             string[] urlParts = this.url.Split('/');
-            var Slug = urlParts.Last();
-            this.url = UI_DOMAIN + "/" + Slug;
+            var lastSegment = urlParts.Last();
+            this.url = uiDomain + "/" + lastSegment;
         }
 
         this.sibling_items = new List<SubParentItem>();
