@@ -63,7 +63,7 @@ public class FileService : IFileService
     /// File types are loaded first, so an empty type table fails the call even when the file
     /// exists.
     /// </summary>
-    public ServiceResult<DAL.Entity.File> GetById(int bookId)
+    public ServiceResult<DAL.Entity.File> GetById(int fileId)
     {
         var fileTypes = _fileTypeRepository.GetList();
         if (fileTypes == null || fileTypes.Count == 0)
@@ -76,7 +76,7 @@ public class FileService : IFileService
             };
         }
 
-        var data = _fileRepository.Get(t => t.FL_ID == bookId);
+        var data = _fileRepository.Get(t => t.FL_ID == fileId);
         if (data != null)
         {
             // A file whose type ID matches no type keeps a null TypeName and FileType instead of

@@ -15,7 +15,7 @@ namespace Dashboard.Backend.BLL.Interfaces.Services
     /// </summary>
     public interface IFileService
     {
-        ServiceResult<DAL.Entity.File> GetById(int bookId);
+        ServiceResult<DAL.Entity.File> GetById(int fileId);
 
         /// <summary>
         /// Takes the uploaded form file, a target path and a file name, and returns a string

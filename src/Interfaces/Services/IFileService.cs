@@ -12,7 +12,7 @@ namespace Dashboard.Backend.BLL.Interfaces.Services
 {
     public interface IFileService
     {
-        ServiceResult<File?> GetById(int bookId);
+        ServiceResult<File?> GetById(int fileId);
         /// <summary>
         /// UploadFile takes the IFormFile, a target path and a file name, and returns a nullable
         /// string asynchronously.
