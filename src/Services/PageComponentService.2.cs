@@ -22,10 +22,10 @@ namespace Dashboard.Backend.BLL.Services
             _componentRepository = componentRepository;
             _memoryCache = memoryCache;
         }
-        public ServiceResult<PageComponent> Add(PageComponent book)
+        public ServiceResult<PageComponent> Add(PageComponent pageComponent)
         {
             var serviceResult = new ServiceResult<PageComponent>();
-            var result = _pageComponentRepository.Add(book);
+            var result = _pageComponentRepository.Add(pageComponent);
             if (result != null)
             {
                 serviceResult.Success = true;
@@ -38,18 +38,18 @@ namespace Dashboard.Backend.BLL.Services
         /// <summary>
         /// Always reports success; any failure surfaces only as an exception from the repository.
         /// </summary>
-        public ServiceResult<object> Delete(PageComponent book)
+        public ServiceResult<object> Delete(PageComponent pageComponent)
         {
             var serviceResult = new ServiceResult<object>();
-            _pageComponentRepository.Delete(book);
+            _pageComponentRepository.Delete(pageComponent);
             serviceResult.Success = true;
             return serviceResult;
         }
 
-        public ServiceResult<PageComponent> Update(PageComponent book)
+        public ServiceResult<PageComponent> Update(PageComponent pageComponent)
         {
             var serviceResult = new ServiceResult<PageComponent>();
-            var result = _pageComponentRepository.Update(book);
+            var result = _pageComponentRepository.Update(pageComponent);
             if (result != null)
             {
                 serviceResult.Success = true;

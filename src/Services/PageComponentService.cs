@@ -44,10 +44,10 @@ namespace Dashboard.Backend.BLL.Services
         /// Success is set only when the repository returns a row. Otherwise the response keeps its
         /// default values and no message.
         /// </summary>
-        public ServiceResult<PageComponent> Add(PageComponent book)
+        public ServiceResult<PageComponent> Add(PageComponent pageComponent)
         {
             var response = new ServiceResult<PageComponent>();
-            var addedItem = _pageComponentRepository.Add(book);
+            var addedItem = _pageComponentRepository.Add(pageComponent);
             if (addedItem != null)
             {
                 response.Success = true;
@@ -57,18 +57,18 @@ namespace Dashboard.Backend.BLL.Services
             return response;
         }
 
-        public ServiceResult<object> Delete(PageComponent book)
+        public ServiceResult<object> Delete(PageComponent pageComponent)
         {
             var response = new ServiceResult<object>();
             // Success is reported unconditionally once the repository call returns, so any failure
             // can only surface as an exception.
-            _pageComponentRepository.Delete(book);
+            _pageComponentRepository.Delete(pageComponent);
             response.Success = true;
 
             return response;
         }
 
-        public ServiceResult<object> DeleteAll(List<PageComponent> book) => Remove(book);
+        public ServiceResult<object> DeleteAll(List<PageComponent> pageComponents) => Remove(pageComponents);
 
         public ServiceResult<object> Remove(List<PageComponent> list)
         {
@@ -81,10 +81,10 @@ namespace Dashboard.Backend.BLL.Services
         /// </summary>
         public ServiceResult<List<PageComponent>> GetPageParentPcoms(int pageId) => GetList(t => t.PCOM_PageID == pageId && t.PCOM_ParentID == null);
 
-        public ServiceResult<PageComponent> Update(PageComponent book)
+        public ServiceResult<PageComponent> Update(PageComponent pageComponent)
         {
             var response = new ServiceResult<PageComponent>();
-            var updatedItem = _pageComponentRepository.Update(book);
+            var updatedItem = _pageComponentRepository.Update(pageComponent);
             if (updatedItem != null)
             {
                 response.Success = true;

@@ -26,20 +26,20 @@ public interface IPageComponentService
     #endregion
 
     #region Add/Update/Delete
-    ServiceResult<PageComponent> Add(PageComponent book);
-    ServiceResult<PageComponent> Update(PageComponent book);
+    ServiceResult<PageComponent> Add(PageComponent pageComponent);
+    ServiceResult<PageComponent> Update(PageComponent pageComponent);
     /// <summary>
     /// Returns nothing, so no per-item result is reported back.
     /// </summary>
     void UpdateRange(IEnumerable<PageComponent> items);
 
-    ServiceResult<Object> Delete(PageComponent book);
+    ServiceResult<Object> Delete(PageComponent pageComponent);
 
     /// <summary>
     /// Takes a list, unlike Delete; Remove also takes a list, so pick between the two by their
     /// implementations.
     /// </summary>
-    ServiceResult<Object> DeleteAll(List<PageComponent> book);
+    ServiceResult<Object> DeleteAll(List<PageComponent> pageComponents);
 
     ServiceResult<Object> Remove(List<PageComponent> list);
     #endregion

@@ -24,18 +24,18 @@ namespace Dashboard.Backend.BLL.Interfaces.Services
         /// </summary>
         ServiceResult<List<T>> GetListWithType<T>(Expression<Func<PageComponent, bool>> filter, Expression<Func<PageComponent, T>> props);
         public ServiceResult<List<PageComponent>> GetPageParentPcoms(int pageId);
-        ServiceResult<PageComponent> Add(PageComponent book);
-        ServiceResult<PageComponent> Update(PageComponent book);
+        ServiceResult<PageComponent> Add(PageComponent pageComponent);
+        ServiceResult<PageComponent> Update(PageComponent pageComponent);
         /// <summary>
         /// UpdateRange returns nothing, unlike the single Update, which returns the wrapped entity.
         /// </summary>
         void UpdateRange(IEnumerable<PageComponent> items);
-        ServiceResult<object> Delete(PageComponent book);
+        ServiceResult<object> Delete(PageComponent pageComponent);
         /// <summary>
         /// DeleteAll and Remove both take a list and return ServiceResult&lt;object&gt;; the
         /// contract does not tell them apart.
         /// </summary>
-        ServiceResult<object> DeleteAll(List<PageComponent> book);
+        ServiceResult<object> DeleteAll(List<PageComponent> pageComponents);
         ServiceResult<object> Remove(List<PageComponent> list);
     }
 }
