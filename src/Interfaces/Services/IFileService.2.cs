@@ -21,7 +21,7 @@ namespace Dashboard.Backend.BLL.Interfaces.Services
         /// Takes the uploaded form file, a target path and a file name, and returns a string
         /// result.
         /// </summary>
-        Task<ServiceResult<string>> UploadFile(IFormFile vm, string uploadPath, string filename);
+        Task<ServiceResult<string>> UploadFile(IFormFile file, string uploadPath, string filename);
 
         ServiceResult<DAL.Entity.File> Delete(DAL.Entity.File file);
 

@@ -17,7 +17,7 @@ namespace Dashboard.Backend.BLL.Interfaces.Services
         /// UploadFile takes the IFormFile, a target path and a file name, and returns a nullable
         /// string asynchronously.
         /// </summary>
-        Task<ServiceResult<string?>> UploadFile(IFormFile vm, string uploadPath, string filename);
+        Task<ServiceResult<string?>> UploadFile(IFormFile file, string uploadPath, string filename);
         ServiceResult<File?> Delete(File file);
         ServiceResult<File?> Add(File file);
         ServiceResult<File?> Update(File file);
