@@ -23,19 +23,19 @@ namespace Dashboard.Backend.BLL.Managers.Utilities
             _tokenOptions = configuration.GetSection("TokenOptions").Get<TokenOptions>();
         }
 
-        public AccessToken CreateToken(User admin, List<OperationClaim> operationClaims, List<RolePermission> permissions, List<int> allowedPageList)
+        public AccessToken CreateToken(User user, List<OperationClaim> operationClaims, List<RolePermission> permissions, List<int> allowedPageList)
         {
-            return CreateToken(admin, operationClaims, permissions, allowedPageList, Array.Empty<int>());
+            return CreateToken(user, operationClaims, permissions, allowedPageList, Array.Empty<int>());
         }
 
-        public AccessToken CreateToken(User admin, List<OperationClaim> operationClaims, List<RolePermission> permissions, List<int> allowedPageList, int[] apiKeyPermissionIds)
+        public AccessToken CreateToken(User user, List<OperationClaim> operationClaims, List<RolePermission> permissions, List<int> allowedPageList, int[] apiKeyPermissionIds)
         {
             var expiration = DateTime.Now.AddMinutes(_tokenOptions.AccessTokenExpiration);
             var signingCredentials = SigningCredentialsHelper.CreateSigningCredentials(SecurityKeyHelper.CreateSecurityKey(_tokenOptions.SecurityKey));
 
-            var claims = new List<Claim> { new Claim("id", admin.USR_ID.ToString()) };
-            claims.AddEmail(admin.USR_Email);
-            claims.AddName($"{admin.USR_FirstName} {admin.USR_LastName}");
+            var claims = new List<Claim> { new Claim("id", user.USR_ID.ToString()) };
+            claims.AddEmail(user.USR_Email);
+            claims.AddName($"{user.USR_FirstName} {user.USR_LastName}");
             claims.AddRoles(operationClaims.Select(c => c.OC_Name).ToArray());
             claims.AddPermissions(new[] { string.Join(",", permissions.Select(p => p.ROLE_PermissionId).Distinct()) });
             claims.AddPages((allowedPageList ?? new List<int>()).Select(p => p.ToString()).ToArray());

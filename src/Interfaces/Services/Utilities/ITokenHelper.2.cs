@@ -9,11 +9,11 @@ namespace Dashboard.Backend.BLL.Interfaces.Services.Utilities
     /// </summary>
     public interface ITokenHelper
     {
-        AccessToken CreateToken(User admin, List<OperationClaim> operationClaims, List<RolePermission> permissions, List<int> allowedPageList);
+        AccessToken CreateToken(User user, List<OperationClaim> operationClaims, List<RolePermission> permissions, List<int> allowedPageList);
         /// <summary>
         /// Overload that also carries API key permission ids.
         /// </summary>
-        AccessToken CreateToken(User admin, List<OperationClaim> operationClaims, List<RolePermission> permissions, List<int> allowedPageList, int[] apiKeyPermissionIds);
+        AccessToken CreateToken(User user, List<OperationClaim> operationClaims, List<RolePermission> permissions, List<int> allowedPageList, int[] apiKeyPermissionIds);
         /// <summary>
         /// Returns the claims principal of the token passed in.
         /// </summary>

@@ -10,11 +10,11 @@ namespace Dashboard.Backend.BLL.Interfaces.Services.Utilities
 {
     public interface ITokenHelper
     {
-        AccessToken CreateToken(User admin, List<OperationClaim> operationClaims, List<RolePermission> permissions, List<int> allowedPageList);
+        AccessToken CreateToken(User user, List<OperationClaim> operationClaims, List<RolePermission> permissions, List<int> allowedPageList);
         /// <summary>
         /// This overload also takes API key permission ids as an array.
         /// </summary>
-        AccessToken CreateToken(User admin, List<OperationClaim> operationClaims, List<RolePermission> permissions, List<int> allowedPageList, int[] apiKeyPermissionIds);
+        AccessToken CreateToken(User user, List<OperationClaim> operationClaims, List<RolePermission> permissions, List<int> allowedPageList, int[] apiKeyPermissionIds);
         ClaimsPrincipal ValidateToken(string token);
     }
 }
