@@ -367,11 +367,11 @@ namespace Dashboard.Backend.BLL.Managers
             return response;
         }
 
-        public async Task<GenericResponse<UserDetailDto>> GetUserByIdAsync(int userId, int requestedUserId)
+        public async Task<GenericResponse<UserDetailDto>> GetUserByIdAsync(int userId, int requestUserId)
         {
             var response = new GenericResponse<UserDetailDto>();
 
-            var requestedUser = _userService.GetById(requestedUserId);
+            var requestedUser = _userService.GetById(requestUserId);
             if (!requestedUser.Success)
             {
                 response.success = false;
@@ -384,7 +384,7 @@ namespace Dashboard.Backend.BLL.Managers
             // A non-admin asking for another user is silently given their own record instead.
             if (!isAdmin)
             {
-                userId = requestedUserId;
+                userId = requestUserId;
             }
 
             var result = _userService.GetById(userId);

@@ -432,11 +432,11 @@ namespace Dashboard.Backend.BLL.Managers
             return response;
         }
 
-        public async Task<GenericResponse<UserDetailDto>> GetUserByIdAsync(int userId, int requestedUserId)
+        public async Task<GenericResponse<UserDetailDto>> GetUserByIdAsync(int userId, int requestUserId)
         {
             var response = new GenericResponse<UserDetailDto>();
 
-            var user = _userService.GetById(requestedUserId);
+            var user = _userService.GetById(requestUserId);
             if (!user.Success)
             {
                 response.success = false;
@@ -449,7 +449,7 @@ namespace Dashboard.Backend.BLL.Managers
             // A non-admin is redirected to their own record rather than refused.
             if (!claims.Any(t => t.OC_Name.ToLower() == "admin" || t.OC_Name.ToLower() == "systemadmin"))
             {
-                userId = requestedUserId;
+                userId = requestUserId;
             }
 
             var findedUser = _userService.GetById(userId);

@@ -25,7 +25,7 @@ namespace Dashboard.Backend.BLL.Interfaces.Managers
         /// <summary>
         /// Takes both the target user and the requesting user.
         /// </summary>
-        Task<GenericResponse<UserDetailDto>> GetUserByIdAsync(int userId, int requestedUserId);
+        Task<GenericResponse<UserDetailDto>> GetUserByIdAsync(int userId, int requestUserId);
         Task<GenericResponse<object>> DeleteUserAsync(int userId, int requestUserId, HttpRequest httpRequest);
         Task<GenericResponse<object>> EditUserAsync(UserDetailDto userDto, int requestUserId, HttpRequest httpRequest);
         Task<GenericResponse<object>> AddUserAsync(UserAddRequest userDto, int requestUserId, HttpRequest httpRequest);

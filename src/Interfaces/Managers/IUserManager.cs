@@ -22,7 +22,7 @@ namespace Dashboard.Backend.BLL.Interfaces.Managers
         /// <summary>
         /// Takes both the target user's id and the id of the user making the request.
         /// </summary>
-        Task<GenericResponse<UserDetailDto>> GetUserByIdAsync(int userId, int requestedUserId);
+        Task<GenericResponse<UserDetailDto>> GetUserByIdAsync(int userId, int requestUserId);
 
         Task<GenericResponse<object>> DeleteUserAsync(int userId, int requestUserId, HttpRequest httpRequest);
 
