@@ -15,13 +15,13 @@ namespace Dashboard.Backend.BLL.Interfaces.Services
     /// </summary>
     public interface IFileService
     {
-        ServiceResult<DAL.Entity.File> GetById(int bookId);
+        ServiceResult<DAL.Entity.File> GetById(int fileId);
 
         /// <summary>
         /// Takes the uploaded form file, a target path and a file name, and returns a string
         /// result.
         /// </summary>
-        Task<ServiceResult<string>> UploadFile(IFormFile vm, string uploadPath, string filename);
+        Task<ServiceResult<string>> UploadFile(IFormFile file, string uploadPath, string filename);
 
         ServiceResult<DAL.Entity.File> Delete(DAL.Entity.File file);
 
