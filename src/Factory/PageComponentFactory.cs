@@ -164,11 +164,11 @@ namespace Dashboard.Backend.BLL.Factory
             if (pcom.PComponent != null)
                 pcom.PComponent.ComponentType = type;
 
-            var type2 = ToKind(type?.CMT_Slug);
+            var kind = ToKind(type?.CMT_Slug);
 
             var props = new PropertyModel(comDetail?.COM_Properties);
 
-            if (type2 == ComponentTypeKind.RefComp)
+            if (kind == ComponentTypeKind.RefComp)
             {
                 // Runs against the original component's slug before PComponent is replaced;
                 // GetByPredicate and GetParentComponent results are dereferenced directly, so a
@@ -195,7 +195,7 @@ namespace Dashboard.Backend.BLL.Factory
                     pcom.PComponent.ComponentType = _componentTypeService.GetComponentType(pcom.PComponent.COM_TypeID);
                     // The row is built from the swapped component: its properties, kind, items, slug and name.
                     comDetail = pcom.PComponent;
-                    type2 = ToKind(comDetail.ComponentType?.CMT_Slug);
+                    kind = ToKind(comDetail.ComponentType?.CMT_Slug);
                     props = new PropertyModel(comDetail.COM_Properties);
                 }
             }
@@ -229,8 +229,8 @@ namespace Dashboard.Backend.BLL.Factory
 
             // The value pack is computed after the RefComp swap, yet from the row's own value
             // fields, which the swap does not change.
-            var (value, tag, date, valueInt) = ComputeValuePack(type2, pcom);
-            var items = BuildItems(type2, props, ctx);
+            var (value, tag, date, valueInt) = ComputeValuePack(kind, pcom);
+            var items = BuildItems(kind, props, ctx);
 
             // headingLevel is only parsed when the row has its own properties string; otherwise it
             // stays null.
@@ -251,7 +251,7 @@ namespace Dashboard.Backend.BLL.Factory
                 componentstatus = comDetail?.COM_Status.ToString() ?? string.Empty,
                 showInList = comDetail?.COM_ShowInList ?? false,
                 properties = props,
-                type = type2,
+                type = kind,
                 typeSlug = pcom.PComponent.ComponentType.CMT_Slug,
                 slug = comDetail?.COM_Slug,
                 headingLevel = headingLevel,
