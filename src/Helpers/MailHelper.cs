@@ -11,7 +11,7 @@ namespace Dashboard.Backend.BLL.Helpers
         /// Reads the template file templateName from BaseConfig:MailTempPath and replaces each key
         /// of replacements with its value.
         /// </summary>
-        public static string BuildTemplateAsync(string templateName, Dictionary<string, string> replacements, IConfiguration configuration)
+        public static string BuildTemplate(string templateName, Dictionary<string, string> replacements, IConfiguration configuration)
         {
             var body = System.IO.File.ReadAllText(Path.Combine(configuration["BaseConfig:MailTempPath"] ?? "", templateName));
             foreach (var replacement in replacements ?? new Dictionary<string, string>())

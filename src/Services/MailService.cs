@@ -38,7 +38,7 @@ namespace Dashboard.Backend.BLL.Services
         {
             // The body is built once, before the loop, so the template is read and filled a single
             // time for the whole call.
-            var mailBody = MailHelper.BuildTemplateAsync(templateName, replacements, _configuration); // (Onay E-posta şablonu, şablon içeriği, Configuration)
+            var mailBody = MailHelper.BuildTemplate(templateName, replacements, _configuration); // (Onay E-posta şablonu, şablon içeriği, Configuration)
             var sent = false;
 
             foreach (var mailTo in mailAdresses)
