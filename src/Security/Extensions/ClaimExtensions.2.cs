@@ -14,7 +14,7 @@ namespace Dashboard.Backend.BLL.Security.Extensions
 
         public static void AddRoles(this ICollection<Claim> claims, string[] roles) => roles.ToList().ForEach(role => claims.Add(new Claim(ClaimTypes.Role, role)));
 
-        public static void AddPermissions(this ICollection<Claim> permissions, string[] permissionList) => permissionList.ToList().ForEach(role => permissions.Add(new Claim("Permissions", role)));
+        public static void AddPermissions(this ICollection<Claim> claims, string[] permissions) => permissions.ToList().ForEach(permission => claims.Add(new Claim("Permissions", permission)));
 
         public static void AddSiteAccess(this ICollection<Claim> claims, string[] siteAccess) => siteAccess.ToList().ForEach(s => claims.Add(new Claim("SiteAccess", s)));
         public static void AddPages(this ICollection<Claim> claims, string[] pages) => pages.ToList().ForEach(s => claims.Add(new Claim("Pages", s)));

@@ -24,11 +24,11 @@ namespace Dashboard.Backend.BLL.Security.Extensions
         {
             roles.ToList().ForEach(role => claims.Add(new Claim(ClaimTypes.Role, role)));
         }
-        public static void AddPermissions(this ICollection<Claim> permissions, string[] permissionList)
+        public static void AddPermissions(this ICollection<Claim> claims, string[] permissions)
         {
             // The claim types "Permissions", "SiteAccess", "Pages" and "ApiKeyPermissions" are
             // plain strings; readers must match them exactly.
-            permissionList.ToList().ForEach(role => permissions.Add(new Claim("Permissions", role)));
+            permissions.ToList().ForEach(permission => claims.Add(new Claim("Permissions", permission)));
         }
 
         public static void AddSiteAccess(this ICollection<Claim> claims, string[] siteAccess)
