@@ -79,10 +79,10 @@ namespace Dashboard.Backend.BLL.Utilities
 
             var candidates = new List<string> { ToRelativePath(link, config) };
 
-            var lower = link.Replace('\\', '/');
-            var uploadsIndex = lower.IndexOf("uploads/", StringComparison.OrdinalIgnoreCase);
+            var normalizedLink = link.Replace('\\', '/');
+            var uploadsIndex = normalizedLink.IndexOf("uploads/", StringComparison.OrdinalIgnoreCase);
             if (uploadsIndex >= 0)
-                candidates.Add(lower.Substring(uploadsIndex + "uploads/".Length));
+                candidates.Add(normalizedLink.Substring(uploadsIndex + "uploads/".Length));
 
             // The list is copied because candidates are appended inside the loop. A doubled quote
             // also yields a single-quote variant, e.g. "a''b.jpg" adds "a'b.jpg".
