@@ -79,9 +79,9 @@ namespace Dashboard.Backend.BLL.Utilities
             // for it, e.g. "uploads/a/b.png" is stored as "a/b.png".
             if (parts.FirstOrDefault() == "uploads")            
                 parts = parts.Skip(1).ToArray();
-            string _fn = string.Join("/", parts);
+            string relativePath = string.Join("/", parts);
 
-            string filePath = Path.Combine(hostDir, _fn);
+            string filePath = Path.Combine(hostDir, relativePath);
             // Checked after the prefix is stripped and before any directory is created, so
             // traversal segments cannot escape the upload root.
             if (!IsWithin(hostDir, filePath))
@@ -166,7 +166,7 @@ namespace Dashboard.Backend.BLL.Utilities
                     {
                         // Every failure, including a bad status, is rewrapped here, so callers
                         // only see this message with the source URL and local path.
-                        throw new Exception($"Error downloading file: {prevUIServer}{filename}  + filePath {filePath}  + filename = {_fn}, {ex.Message}");
+                        throw new Exception($"Error downloading file: {prevUIServer}{filename}  + filePath {filePath}  + filename = {relativePath}, {ex.Message}");
                         
                     }
                 }               
@@ -174,7 +174,7 @@ namespace Dashboard.Backend.BLL.Utilities
             
             // Always returns a path rooted at "uploads/", whether the file was downloaded or
             // already present.
-            return $"uploads/{_fn}";
+            return $"uploads/{relativePath}";
             
         }
 

@@ -48,8 +48,8 @@ namespace Dashboard.Backend.BLL.Utilities
             }
 
             // filename mutlak yol olabilir; uploadPath altına göreli yola çevir.
-            string _fn = PublishFileTransfer.ToRelativePath(filename, _config);
-            string filePath = SafePathHelper.Combine(uploadPath, _fn);
+            string relativePath = PublishFileTransfer.ToRelativePath(filename, _config);
+            string filePath = SafePathHelper.Combine(uploadPath, relativePath);
             // The blocked-type check runs before any directory is created or any request is sent.
             if (SafePathHelper.IsBlockedServerFile(filePath))
             {
@@ -114,14 +114,14 @@ namespace Dashboard.Backend.BLL.Utilities
                         {
                             // Every failure, including the status error and the host check, is
                             // rethrown as a plain Exception carrying only the message.
-                            throw new Exception($"Error downloading file: {prevUIServer}{filename}  + filePath {filePath}  + filename = {_fn}, {ex.Message}");
+                            throw new Exception($"Error downloading file: {prevUIServer}{filename}  + filePath {filePath}  + filename = {relativePath}, {ex.Message}");
                         }
                     }
                 }
             }
 
             // Callers get a web path under uploads/, not the disk path.
-            return "uploads/" + _fn;
+            return "uploads/" + relativePath;
         }
     }
 }
