@@ -62,8 +62,7 @@ namespace Dashboard.Backend.BLL.Utilities
                 Directory.CreateDirectory(combinedDirectory);
             }
 
-            var globalsetting = _proxy;
-            var globalProxy = (Host: globalsetting.Host, Port: globalsetting.Port, Username: globalsetting.Username, Password: globalsetting.Password);
+            var globalProxy = (Host: _proxy.Host, Port: _proxy.Port, Username: _proxy.Username, Password: _proxy.Password);
 
             using (var client = new HttpClient())
             {
