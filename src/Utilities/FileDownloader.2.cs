@@ -66,10 +66,10 @@ namespace Dashboard.Backend.BLL.Utilities
             return (fileUrl, true);
         }
 
-        public static async Task<string> FileDownloadForPublishAsync(string filename, BaseConfig _config, ProxyConfig _proxy)
+        public static async Task<string> FileDownloadForPublishAsync(string filename, BaseConfig config, ProxyConfig proxySetting)
         {
-            string hostDir = _config.UploadPath;
-            string prevUIServer = _config.PrevServer;
+            string hostDir = config.UploadPath;
+            string prevUIServer = config.PrevServer;
             // Strips the server prefix so a full URL and a relative name map to the same local
             // file.
             if (filename.Contains(prevUIServer))            
@@ -91,10 +91,10 @@ namespace Dashboard.Backend.BLL.Utilities
             if (!Directory.Exists(downPath))
                 Directory.CreateDirectory(downPath);
 
-            var _host = _proxy.Host;
-            var _port = _proxy.Port;
-            var _username = _proxy.Username;
-            var _password = _proxy.Password;
+            var _host = proxySetting.Host;
+            var _port = proxySetting.Port;
+            var _username = proxySetting.Username;
+            var _password = proxySetting.Password;
 
             // PROXY:PORT:USERNAME:PASSWORD
 

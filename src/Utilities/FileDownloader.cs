@@ -33,12 +33,12 @@ namespace Dashboard.Backend.BLL.Utilities
             return candidate;
         }
 
-        public static async Task<string> FileDownloadForPublishAsync(string filename, BaseConfig _config, ProxySetting _proxy, RemoteServerSettings? _servers)
+        public static async Task<string> FileDownloadForPublishAsync(string filename, BaseConfig config, ProxySetting proxySetting, RemoteServerSettings? servers)
         {
-            var uploadPath = _config.UploadPath;
+            var uploadPath = config.UploadPath;
             // With no server settings this stays empty, so a missing local file throws below
             // instead of being fetched.
-            var prevUIServer = _servers?.PrevServerUrl ?? "";
+            var prevUIServer = servers?.PrevServerUrl ?? "";
 
             // Strips the old server's address from a full URL. The remainder is appended to that
             // address again when building the download URI.
@@ -48,7 +48,7 @@ namespace Dashboard.Backend.BLL.Utilities
             }
 
             // filename mutlak yol olabilir; uploadPath altına göreli yola çevir.
-            string relativePath = PublishFileTransfer.ToRelativePath(filename, _config);
+            string relativePath = PublishFileTransfer.ToRelativePath(filename, config);
             string filePath = SafePathHelper.Combine(uploadPath, relativePath);
             // The blocked-type check runs before any directory is created or any request is sent.
             if (SafePathHelper.IsBlockedServerFile(filePath))
@@ -62,7 +62,7 @@ namespace Dashboard.Backend.BLL.Utilities
                 Directory.CreateDirectory(combinedDirectory);
             }
 
-            var globalProxy = (Host: _proxy.Host, Port: _proxy.Port, Username: _proxy.Username, Password: _proxy.Password);
+            var globalProxy = (Host: proxySetting.Host, Port: proxySetting.Port, Username: proxySetting.Username, Password: proxySetting.Password);
 
             using (var client = new HttpClient())
             {
