@@ -66,10 +66,10 @@ namespace Dashboard.Backend.BLL.Utilities
             return (fileUrl, true);
         }
 
-        public static async Task<string> FileDownloadForPublishAsync(string filename, BaseConfig _config, ProxyConfig _proxy)
+        public static async Task<string> FileDownloadForPublishAsync(string filename, BaseConfig config, ProxyConfig proxySetting)
         {
-            string hostDir = _config.UploadPath;
-            string prevUIServer = _config.PrevServer;
+            string hostDir = config.UploadPath;
+            string prevUIServer = config.PrevServer;
             // Strips the server prefix so a full URL and a relative name map to the same local
             // file.
             if (filename.Contains(prevUIServer))            
@@ -79,9 +79,9 @@ namespace Dashboard.Backend.BLL.Utilities
             // for it, e.g. "uploads/a/b.png" is stored as "a/b.png".
             if (parts.FirstOrDefault() == "uploads")            
                 parts = parts.Skip(1).ToArray();
-            string _fn = string.Join("/", parts);
+            string relativePath = string.Join("/", parts);
 
-            string filePath = Path.Combine(hostDir, _fn);
+            string filePath = Path.Combine(hostDir, relativePath);
             // Checked after the prefix is stripped and before any directory is created, so
             // traversal segments cannot escape the upload root.
             if (!IsWithin(hostDir, filePath))
@@ -91,10 +91,10 @@ namespace Dashboard.Backend.BLL.Utilities
             if (!Directory.Exists(downPath))
                 Directory.CreateDirectory(downPath);
 
-            var _host = _proxy.Host;
-            var _port = _proxy.Port;
-            var _username = _proxy.Username;
-            var _password = _proxy.Password;
+            var _host = proxySetting.Host;
+            var _port = proxySetting.Port;
+            var _username = proxySetting.Username;
+            var _password = proxySetting.Password;
 
             // PROXY:PORT:USERNAME:PASSWORD
 
@@ -166,7 +166,7 @@ namespace Dashboard.Backend.BLL.Utilities
                     {
                         // Every failure, including a bad status, is rewrapped here, so callers
                         // only see this message with the source URL and local path.
-                        throw new Exception($"Error downloading file: {prevUIServer}{filename}  + filePath {filePath}  + filename = {_fn}, {ex.Message}");
+                        throw new Exception($"Error downloading file: {prevUIServer}{filename}  + filePath {filePath}  + filename = {relativePath}, {ex.Message}");
                         
                     }
                 }               
@@ -174,7 +174,7 @@ namespace Dashboard.Backend.BLL.Utilities
             
             // Always returns a path rooted at "uploads/", whether the file was downloaded or
             // already present.
-            return $"uploads/{_fn}";
+            return $"uploads/{relativePath}";
             
         }
 

@@ -33,12 +33,12 @@ namespace Dashboard.Backend.BLL.Utilities
             return candidate;
         }
 
-        public static async Task<string> FileDownloadForPublishAsync(string filename, BaseConfig _config, ProxySetting _proxy, RemoteServerSettings? _servers)
+        public static async Task<string> FileDownloadForPublishAsync(string filename, BaseConfig config, ProxySetting proxySetting, RemoteServerSettings? servers)
         {
-            var uploadPath = _config.UploadPath;
+            var uploadPath = config.UploadPath;
             // With no server settings this stays empty, so a missing local file throws below
             // instead of being fetched.
-            var prevUIServer = _servers?.PrevServerUrl ?? "";
+            var prevUIServer = servers?.PrevServerUrl ?? "";
 
             // Strips the old server's address from a full URL. The remainder is appended to that
             // address again when building the download URI.
@@ -48,8 +48,8 @@ namespace Dashboard.Backend.BLL.Utilities
             }
 
             // filename mutlak yol olabilir; uploadPath altına göreli yola çevir.
-            string _fn = PublishFileTransfer.ToRelativePath(filename, _config);
-            string filePath = SafePathHelper.Combine(uploadPath, _fn);
+            string relativePath = PublishFileTransfer.ToRelativePath(filename, config);
+            string filePath = SafePathHelper.Combine(uploadPath, relativePath);
             // The blocked-type check runs before any directory is created or any request is sent.
             if (SafePathHelper.IsBlockedServerFile(filePath))
             {
@@ -62,8 +62,7 @@ namespace Dashboard.Backend.BLL.Utilities
                 Directory.CreateDirectory(combinedDirectory);
             }
 
-            var globalsetting = _proxy;
-            var globalProxy = (Host: globalsetting.Host, Port: globalsetting.Port, Username: globalsetting.Username, Password: globalsetting.Password);
+            var globalProxy = (Host: proxySetting.Host, Port: proxySetting.Port, Username: proxySetting.Username, Password: proxySetting.Password);
 
             using (var client = new HttpClient())
             {
@@ -114,14 +113,14 @@ namespace Dashboard.Backend.BLL.Utilities
                         {
                             // Every failure, including the status error and the host check, is
                             // rethrown as a plain Exception carrying only the message.
-                            throw new Exception($"Error downloading file: {prevUIServer}{filename}  + filePath {filePath}  + filename = {_fn}, {ex.Message}");
+                            throw new Exception($"Error downloading file: {prevUIServer}{filename}  + filePath {filePath}  + filename = {relativePath}, {ex.Message}");
                         }
                     }
                 }
             }
 
             // Callers get a web path under uploads/, not the disk path.
-            return "uploads/" + _fn;
+            return "uploads/" + relativePath;
         }
     }
 }
