@@ -388,7 +388,7 @@ namespace Dashboard.Backend.BLL.Managers
 
             GenericResponse<object> response = new GenericResponse<object>();
             // The component's own ID is passed so it does not clash with its unchanged slug.
-            var isSlugExist = _componentService.IsSlugExistForUpdate(viewModel.ComponentDto.Slug, viewModel.ComponentDto.ParentId ?? null, viewModel.ComponentDto.Id);
+            var isSlugExist = _componentService.IsSlugExistForUpdate(viewModel.ComponentDto.Slug, viewModel.ComponentDto.ParentId, viewModel.ComponentDto.Id);
             if (viewModel.ComponentDto.ParentId != null)
             {
                 

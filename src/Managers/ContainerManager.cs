@@ -54,7 +54,7 @@ namespace Dashboard.Backend.BLL.Managers
                 CON_Slug = GenericHelper.CreatorSlug(req.Name),
                 CON_Order = req.Order,
                 CON_PageID = req.PageId,
-                CON_ParentID = req.ParentID == null ? null : req.ParentID.Value,
+                CON_ParentID = req.ParentID,
                 CON_CSS = req.CSS,
                 CON_CreateDate = DateTime.Now,
             };
